@@ -160,7 +160,7 @@ public class AttackableObject : BaseObject
 		}
 	}
 
-	public void AddBuff(string name, string skillName, AttackableObject parent, GameData.Attribute.Type type, BigInteger power, BigInteger value, BigInteger maxTime, BigInteger currentTime, bool resetValue, bool sound)
+	public void AddBuff(string name, string skillName, AttackableObject parent, GameData.Attribute.Type type, BigInteger power, BigInteger value, BigInteger maxTime, BigInteger currentTime = default, bool resetValue = true, bool sound = false)
 	{
 		if(GetCurrentState() == BaseObject.State.Die)
 		{

@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Numerics;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 
 public class Fairy : MonoBehaviour
 {

@@ -155,7 +155,7 @@ public class Player : AttackableObject
                                 }
                                 else if (type == Skill.Type.Meteor)
                                 {
-                                    Weapon.Data? weaponData = _heroSkillData._skillData.Value._weapon;
+                                    GameData.Weapon.Data? weaponData = _heroSkillData._skillData.Value._weapon;
                                     Boss boss = Singleton<ObjectManager>.Instance.GetBossScript();
                                     if (boss != null && weaponData.HasValue)
                                     {
@@ -990,7 +990,7 @@ public class Player : AttackableObject
         if (boss != null)
         {
             // 무기(웨폰) 데이터가 있을 경우 설정
-            Weapon.Data? weaponData = _unitData._defaultSkill.Value._weapon;
+            GameData.Weapon.Data? weaponData = _unitData._defaultSkill.Value._weapon;
             if (weaponData.HasValue)
             {
                 if (GameManager.LEAK)

@@ -1,5 +1,5 @@
 using GameData;
-using Player;
+using static Player;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Numerics;
 using System.Text;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 
 public class ObjectManager : Singleton<ObjectManager>
 {
@@ -51,12 +53,12 @@ public class ObjectManager : Singleton<ObjectManager>
 			_skillName = string.Empty;
 			_type = GameData.Attribute.Type.Null;
 			_parent = null;
-			_value = null;
-			_power = null;
-			_effectTime = null;
+			_value = 0;
+			_power = 0;
+			_effectTime = 0;
 			_currentTimer = 0f;
-			_saveTimer = null;
-			_maxTime = null;
+			_saveTimer = 0;
+			_maxTime = 0;
 			for (int i = 0; i < _effect.Count; i++)
 			{
 				if ((bool)_effect[i])
@@ -1050,7 +1052,7 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 	}
 
-	public Weapon CreateWeapon(GameData.Weapon.Data? weaponData, AttackableObject parent, Boss target, BigInteger power, bool critical)
+	public Weapon CreateWeapon(GameData.Weapon.Data? weaponData, AttackableObject parent, Boss target, BigInteger power, bool critical = false)
 	{
 		if (weaponData.HasValue)
 		{
@@ -1221,7 +1223,7 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 	}
 
-	public void RemoveBuff(string name, string skillName, bool resetValue)
+	public void RemoveBuff(string name, string skillName, bool resetValue = true)
 	{
 		if (_playerScript != null)
 		{
@@ -1338,7 +1340,7 @@ public class ObjectManager : Singleton<ObjectManager>
 				if (_minionArray[j, k] != null && _minionArray[j, k]._instant != null && _minionArray[j, k]._instant.activeSelf)
 				{
 					minion = _minionArray[j, k]._script;
-					minion.AddBuff(objectBuff._name, objectBuff._skillName, objectBuff._parent, objectBuff._type, objectBuff._power, objectBuff._value, objectBuff._maxTime, 0L, bSlotBuff: true, bUseEffect: false);
+					minion.AddBuff(objectBuff._name, objectBuff._skillName, objectBuff._parent, objectBuff._type, objectBuff._power, objectBuff._value, objectBuff._maxTime, 0L, resetValue: true, sound: false);
 				}
 			}
 		}

@@ -195,7 +195,7 @@ public class IngameUI : MonoBehaviour
             {
                 BigInteger percent = boss.GetCurrentHp() * 100 / boss.GetHp();
 
-                float fillAmount = BigInteger.ToInt32(percent) * 0.01f;
+                float fillAmount = (int)percent * 0.01f;
                 
                 _imageHp.fillAmount = fillAmount;
             }

@@ -19,6 +19,10 @@ public class Define
     public const int STAGE_MAX = 10;
     public const int AREA_MAX = 10;
     public const int ACHIEVEMENT_LEVEL_MAX = 6;
+
+    public const int THOUSAND = 1000;
+    public const int SIXTY = 60;
+    public const int TWENTY_FOUR = 24;
 }
 
 public class FileManager : Singleton<FileManager>

@@ -1,0 +1,60 @@
+// Stand-in of the mobile plugin's native popups (AndroidMessage, AndroidDialog, IOSMessage, IOSDialog):
+// a popup prints its title and message. A dialog waits for the player's answer: the open one is
+// AndroidDialog.Current, and the host (or a test) answers it with Answer(result).
+using System;
+using UnityEngine;
+
+public enum AndroidDialogResult
+{
+	YES,
+	NO,
+	OK,
+	CLOSED,
+	DECLINED,
+	RATED,
+	REMIND
+}
+
+public class AndroidMessage
+{
+	public static AndroidMessage Create(string title, string message)
+	{
+		Debug.Log("[" + title + "] " + message);
+		return new AndroidMessage();
+	}
+}
+
+public class AndroidDialog
+{
+	public event Action<AndroidDialogResult> ActionComplete = delegate { };
+
+	public static AndroidDialog Current { get; private set; }
+
+	public static AndroidDialog Create(string title, string message, string yes, string no)
+	{
+		Debug.Log("[" + title + "] " + message + " (" + yes + " / " + no + ")");
+		Current = new AndroidDialog();
+		return Current;
+	}
+
+	public void Answer(AndroidDialogResult result)
+	{
+		if (Current == this)
+			Current = null;
+		ActionComplete(result);
+	}
+}
+
+public class IOSMessage
+{
+	public static IOSMessage Create(string title, string message)
+	{
+		Debug.Log("[" + title + "] " + message);
+		return new IOSMessage();
+	}
+}
+
+// Only held by PopupManager; nothing opens one.
+public class IOSDialog
+{
+}
