@@ -10,6 +10,7 @@ public static class PoolManager
 
 	public static void WarmPool(GameObject prefab, int size)
 	{
+		CheckRoot();
 		if(_prefabLookup.ContainsKey(prefab)){
 			_prefabLookup[prefab].Warm(size);
 		}else{
@@ -19,6 +20,7 @@ public static class PoolManager
 
 	public static int CountObject(GameObject prefab)
 	{
+		CheckRoot();
 		if(_prefabLookup.ContainsKey(prefab)){
 			return _prefabLookup[prefab].Count;
 		}
@@ -30,6 +32,7 @@ public static class PoolManager
 		if(prefab == null){
 			return null;
 		}
+		CheckRoot();
 		if(!_prefabLookup.ContainsKey(prefab)){
 			WarmPool(prefab, 1);
 		}
@@ -49,13 +52,19 @@ public static class PoolManager
 		}
 	}
 
-	static GameObject InstantiatePrefab(GameObject prefab)
+	//풀의 오브젝트는 _root 아래에 있고 씬이 바뀌어도 유지된다. _root가 없어지면 풀도 같이 없어진 것
+	static void CheckRoot()
 	{
-		//풀은 씬이 바뀌어도 유지된다
 		if(_root == null){
+			_prefabLookup.Clear();
+			_instanceLookup.Clear();
 			_root = new GameObject("PoolManager").transform;
 			Object.DontDestroyOnLoad(_root.gameObject);
 		}
+	}
+
+	static GameObject InstantiatePrefab(GameObject prefab)
+	{
 		var go = Object.Instantiate(prefab);
 		go.transform.SetParent(_root);
 		go.SetActive(false);

@@ -227,14 +227,15 @@ public class AccountManager : Singleton<AccountManager> {
     //! @return void
     public void Load() {
         string xml = Singleton<FileManager>.Instance.ReadStringFromFile(_fileName);
-        if(string.IsNullOrEmpty(xml)) {
-            return;
+        XmlNode root = null;
+        if(string.IsNullOrEmpty(xml) == false) {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(xml);
+            root = document.SelectSingleNode("account");
         }
-
-        XmlDocument document = new XmlDocument();
-        document.LoadXml(xml);
-        XmlNode root = document.SelectSingleNode("account");
         if(root == null) {
+            // 新しいゲーム：ボスを倒した数も最初から
+            Singleton<StageManager>.Instance.Load(null);
             return;
         }
 
@@ -251,11 +252,9 @@ public class AccountManager : Singleton<AccountManager> {
 
         Singleton<SystemManager>.Instance.Load(root);
 
-        XmlNode node = root.SelectSingleNode("stage");
-        if(node != null) {
-            Singleton<StageManager>.Instance.Load(node);
-        }
-        node = root.SelectSingleNode("afforest");
+        Singleton<StageManager>.Instance.Load(root.SelectSingleNode("stage"));
+
+        XmlNode node = root.SelectSingleNode("afforest");
         if(node != null) {
             Singleton<AfforestManager>.Instance.Load(node);
         }
