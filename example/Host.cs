@@ -17,10 +17,10 @@ public class Host
 	double _last;
 
 	/// <summary>TAPRPG_DATA chooses the app's data folder (the save file goes beside it); TAPRPG_SERVER the coupon server's URL.</summary>
-	public void Start()
+	public void Start(string data = null)
 	{
 		Engine.Reset();
-		string data = Environment.GetEnvironmentVariable("TAPRPG_DATA");
+		data = data ?? Environment.GetEnvironmentVariable("TAPRPG_DATA");
 		if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = Path.Combine(Path.GetFullPath(data), "files");
 		Directory.CreateDirectory(Application.persistentDataPath);
 		string server = Environment.GetEnvironmentVariable("TAPRPG_SERVER");
@@ -38,6 +38,12 @@ public class Host
 		float dt = (float)Math.Max(now - _last, FrameTime);
 		_last = Math.Max(now, _last + dt);
 		Engine.Frame(dt);
+	}
+
+	/// <summary>Runs n frames at once, each a frame's time apart (game time; the clock is not waited for).</summary>
+	public void Frames(int n)
+	{
+		for (int i = 0; i < n && !Engine.QuitRequested; i++) { _last = _clock.Elapsed.TotalSeconds; Engine.Frame(FrameTime); }
 	}
 
 	/// <summary>Runs frames for the given seconds of wall-clock time, paced at 60 frames a second.</summary>
