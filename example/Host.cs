@@ -20,6 +20,7 @@ public class Host
 	public void Start(string data = null)
 	{
 		Engine.Reset();
+		LoadingScene._step = LoadingScene.LOADING_STEP.LOAD_START;   // a new launch: the game's static starts afresh
 		data = data ?? Environment.GetEnvironmentVariable("TAPRPG_DATA");
 		if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = Path.Combine(Path.GetFullPath(data), "files");
 		Directory.CreateDirectory(Application.persistentDataPath);
@@ -108,9 +109,10 @@ public class Host
 		return true;
 	}
 
+	/// <summary>A key press, held two frames as a press lasts (the game polls GetKey once a frame).</summary>
 	public void Key(KeyCode key)
 	{
-		Input.keys.Add(key); Frame(); Input.keys.Remove(key); Frame();
+		Input.keys.Add(key); Frame(); Frame(); Input.keys.Remove(key); Frame();
 	}
 
 	/// <summary>The app goes to the background and comes back.</summary>

@@ -141,6 +141,7 @@ public static class Scenes
 		play._foldUI = fold; play._partsUI = parts; play._resourceUI = resource; play._ingameUI = ingame;
 		foreach (var c in new Component[] { ingame, resource, combo, notice, damage, reborn, unitInfo, unitReborn, sell, book, bossAd, fairyUI, adPopup, afforestInfo, option, parts })
 			Wire(c, c is IngameUI || c is ResourceUI ? "" : c.GetType().Name.Replace("UI", ""));
+		ingame._eventRewardButton.transform.SetParent(ingame._eventRewardUI.transform, false);   // the button is on the reward UI
 		Wire(UnityEngine.Object.FindObjectOfType<IngameAfforestUI>(), "Afforest");
 		Wire(UnityEngine.Object.FindObjectOfType<IngameFeverUI>(), "Fever");
 		foreach (SkillIconItemUI icon in skillBar.GetComponentsInChildren<SkillIconItemUI>()) Wire(icon, icon.name);

@@ -151,7 +151,8 @@ namespace UnityEngine
 				_roots.Remove(g);
 				return;
 			}
-			Component comp = (Component)o;
+			Component comp = o as Component;
+			if (comp == null) { o._destroyed = true; return; }
 			MonoBehaviour mb = comp as MonoBehaviour;
 			if (mb != null && mb._awoken)
 			{
