@@ -60,11 +60,13 @@ public class UnitInfoUI : MonoBehaviour
                         info = info.Replace("[v]", record._attribute.Value.GetValue(skill._level).ToUnitString());
                     }
 
+                    if (_stringBuilder.Length > 0)
+                        _stringBuilder.AppendLine();
                     _stringBuilder.Append(record._skillData.Value._viewName);
                     _stringBuilder.Append(" Lv.");
                     _stringBuilder.Append(skill._level.ToString());
                     _stringBuilder.Append(" ");
-                    _stringBuilder.AppendLine(info);
+                    _stringBuilder.Append(info);
                 }
             }
         }
