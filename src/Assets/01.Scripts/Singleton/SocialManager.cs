@@ -53,6 +53,7 @@ public class SocialManager : Singleton<SocialManager>
         }
         if (Application.platform == RuntimePlatform.Android)
         {
+            GooglePlayHelper.OnConnectResult = ConnectResult;
             _googlePlayHelper.Connect();
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -519,6 +520,8 @@ public class SocialManager : Singleton<SocialManager>
             {
                 if (GameManager.DEBUG) 
                     Debug.Log("ActionConnectionResultReceived Successed");
+                if (OnConnectResult != null)
+                    OnConnectResult(true);
 
             } else 
             {

@@ -111,7 +111,7 @@ public class ShopItemUI : MonoBehaviour
             else
             {
                 if (Application.platform == RuntimePlatform.Android)
-                    moneyStr = BillManager.Instance.GetDollarPrice(_data._apple, _data._cost, false);
+                    moneyStr = BillManager.Instance.GetDollarPrice(_data._google, _data._cost, false);
                 else if (Application.platform == RuntimePlatform.IPhonePlayer)
                     moneyStr = BillManager.Instance.GetDollarPrice(_data._apple, _data._cost, false);
                 else
@@ -239,7 +239,7 @@ public class ShopItemUI : MonoBehaviour
                 else
                 {
                     if (Application.platform == RuntimePlatform.Android)
-                        moneyStr = BillManager.Instance.GetDollarPrice(_data._apple, _data._cost, false);
+                        moneyStr = BillManager.Instance.GetDollarPrice(_data._google, _data._cost, false);
                     else if (Application.platform == RuntimePlatform.IPhonePlayer)
                         moneyStr = BillManager.Instance.GetDollarPrice(_data._apple, _data._cost, false);
                     else
