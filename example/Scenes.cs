@@ -139,6 +139,7 @@ public static class Scenes
 		bottom._rectTransform = (RectTransform)menu;
 
 		play._foldUI = fold; play._partsUI = parts; play._resourceUI = resource; play._ingameUI = ingame;
+		play._fairyUI = fairyUI; play._ingameADUI = ingameAd;
 		foreach (var c in new Component[] { ingame, resource, combo, notice, damage, reborn, unitInfo, unitReborn, sell, book, bossAd, fairyUI, adPopup, afforestInfo, option, parts })
 			Wire(c, c is IngameUI || c is ResourceUI ? "" : c.GetType().Name.Replace("UI", ""));
 		ingame._eventRewardButton.transform.SetParent(ingame._eventRewardUI.transform, false);   // the button is on the reward UI

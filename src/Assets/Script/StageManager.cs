@@ -165,6 +165,9 @@ public class StageManager : Singleton<StageManager> {
 		} else {
 			Singleton<SystemManager>.Instance.AddEnemy();
 			Singleton<AchievementManager>.Instance.Add(GameData.Achievement.Type.EnemyKill, 1);
+			if(Singleton<DataManager>.Instance.CheckAdvertismentRate(GameData.Advertisement.Type.Fairy)) {
+				Singleton<ObjectManager>.Instance.CreateFairy();
+			}
 			if(_mode == Mode.Normal) {
 				_enemy++;
 				if(_enemy >= _enemyCount) {

@@ -921,7 +921,7 @@ public class DataManager : Singleton<DataManager>
 		int allRate = 0;
 		for(int i = 0 ; i < _advertisementList.Count; i++)
 		{
-			if (_advertisementList[i] != null && _advertisementList[i]._type == type)
+			if (_advertisementList[i] != null)
 			{
 				allRate += _advertisementList[i]._rate;
 			}

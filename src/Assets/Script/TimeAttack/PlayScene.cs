@@ -9,6 +9,8 @@ public class PlayScene : MonoBehaviour
     public PartsUI _partsUI;
     public ResourceUI _resourceUI;
     public IngameUI _ingameUI;
+    public FairyUI _fairyUI;
+    public IngameADUI _ingameADUI;
 
     private TouchEvent _touch;
 
@@ -64,6 +66,7 @@ public class PlayScene : MonoBehaviour
         Singleton<BillManager>.Instance.LoadPurchaseData();
 
         InitUI();
+        Singleton<StageManager>.Instance._changeEvent += ShowAD;
 
         Singleton<AccountManager>.Instance.SetReplayGold();
 
@@ -172,7 +175,24 @@ public class PlayScene : MonoBehaviour
     {
         if(touches.Length > 0)
         {
+            Fairy fairy = Singleton<ObjectManager>.Instance.GetFairyScript();
+            if (fairy != null && fairy.IsActive() && fairy.IsTouchable())
+            {
+                fairy.gameObject.SetActive(false);
+                Singleton<SystemManager>.Instance.AddFairy();
+                _fairyUI.gameObject.SetActive(true);
+                return;
+            }
             Attack(true);
+        }
+    }
+
+    private void ShowAD()
+    {
+        if (_ingameADUI != null && !_ingameADUI.IsActivate() && Singleton<DataManager>.Instance.CheckAdvertismentRate(GameData.Advertisement.Type.Adventure))
+        {
+            _ingameADUI.gameObject.SetActive(true);
+            _ingameADUI.Activate();
         }
     }
 
