@@ -103,6 +103,7 @@ public static class Scenes
 		parts._camera = previewCamera;
 		parts._viewCenterTransform = preview.transform;
 		parts._prefab = Prefab<PartsItemUI>("PartsItem", "Parts");
+		Nest(parts._prefab, "PartsMountButton", "PartsMountValueText", "PartsMountCostText");
 		foreach (string type in new[] { "weapon", "head", "hand", "amulet" })
 		{
 			var view = UI<RectTransform>(Cap(type) + "ScrollView", parts.transform).gameObject;
@@ -125,6 +126,9 @@ public static class Scenes
 		unit._prefab = Prefab<UnitItemUI>("UnitItem", "Unit");
 		unit._infoUI = unitInfo;
 		unit._rebornUI = unitReborn;
+		Nest(unit._prefab, "UnitSummonButton", "UnitSummonLabel", "UnitSummonCostLable");
+		Nest(unit._prefab, "UnitUpgradeButton", "UnitUpgradeLabel", "UnitUpgradeCostLabel", "UnitUpgradeNextLabel");
+		Nest(unit._prefab, "UnitEasyButton", "UnitEasyLevelText", "UnitEasyCostText");
 		artifact._sellPopupUI = sell.gameObject;
 		artifact._buyPrefab = Prefab<AritifactBuyItemUI>("ArtifactBuyItem", "Artifact");
 		artifact._itemPrefab = Prefab<ArtifactItemUI>("ArtifactItem", "Artifact");
@@ -259,6 +263,12 @@ public static class Scenes
 		g.layer = 5;
 		g.transform.SetParent(parent, false);
 		return g.AddComponent(type);
+	}
+
+	/// <summary>Puts an item prefab's labels under the button they belong to, so they hide with it (the code sets them, never hides them).</summary>
+	static void Nest(GameObject prefab, string button, params string[] labels)
+	{
+		foreach (string label in labels) prefab.transform.Find(label).SetParent(prefab.transform.Find(button), false);
 	}
 
 	static void OnClick(Button button, UnityAction call) { button.onClick.AddPersistentListener(call); }

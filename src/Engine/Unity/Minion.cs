@@ -96,7 +96,6 @@ public class Minion : AttackableObject {
 
         if(null == _levelUpEffect) {
             _levelUpEffect = Singleton<ObjectManager>.Instance.CreateNewGameEffect("levelup", transform.position, transform.rotation);
-            return;
         }
         else if(!_levelUpEffect.gameObject.activeSelf){
             GameData.Effect.Data? data = Singleton<DataManager>.Instance.GetEffectData("levelup");
