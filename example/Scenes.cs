@@ -122,6 +122,10 @@ public static class Scenes
 		artifact._content = ScrollView(fold, "_artifactScrollView", "ArtifactScrollView");
 		shop._content = ScrollView(fold, "_shopScrollView", "ShopScrollView");
 		hero._prefab = Prefab<HeroItemUI>("HeroItem", "Hero");
+		Nest(hero._prefab, "HeroUpgradeButton", "HeroUpgradeCostText", "HeroUpgradeValueText");
+		Nest(hero._prefab, "HeroUnlockButton", "HeroUnlockCostText");
+		Nest(hero._prefab, "HeroNeedImage", "HeroNeedValueText");
+		Nest(hero._prefab, "HeroEasyButton", "HeroEasyLevelText", "HeroEasyCostText");
 		hero._rebornUI = reborn;
 		unit._prefab = Prefab<UnitItemUI>("UnitItem", "Unit");
 		unit._infoUI = unitInfo;

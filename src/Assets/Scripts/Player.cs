@@ -267,6 +267,7 @@ public class Player : AttackableObject
             {
                 BigInteger timeGap = (_coolTime * rate) / 100;
                 _saveTime += (int)timeGap;
+                SetCurrentTime(timeGap);
 
                 if (_saveTime >= _coolTime)
                 {
@@ -808,7 +809,6 @@ public class Player : AttackableObject
             MountActiveSkill activeSkill = _mountActiveSkillList[skillName];
             if (activeSkill != null && activeSkill.GetCurrentState() == MountActiveSkill.State.Workable)
             {
-                Singleton<AchievementManager>.Instance.Add(Achievement.Type.SkillUse, 1);
                 activeSkill.Active();
             }
         }

@@ -213,6 +213,12 @@ public class HeroItemUI : MonoBehaviour
         _nextUnlockLevel = GetNextUnlockLevel();
         _iconImage.overrideSprite = _data._skillData.Value._icon;
 
+        if (IsActiveSkill() == true && _skillLevel > 0)
+        {
+            GameObject skillIcon = GameObject.Find("SkillIcon_" + (System.Array.IndexOf(Singleton<HeroManager>.Instance.GetSkill().GetActiveNameArray(), _name) + 1));
+            skillIcon.GetComponent<SkillIconItemUI>().Initialize(_data._skillData);
+        }
+
         BigInteger value = 0;
         BigInteger time = 0;
 
@@ -740,6 +746,7 @@ public class HeroItemUI : MonoBehaviour
 
     private void SetNeed(bool unlock, string need)
     {
+        DisalbeAll();
         if (unlock == true)
         {
             _unlockImage.gameObject.SetActive(true);

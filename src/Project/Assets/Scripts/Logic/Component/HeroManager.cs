@@ -68,6 +68,16 @@ public class HeroManager : Singleton<HeroManager>
             if (costAttribute != null)
             { _cost = BigInteger.Parse(costAttribute.Value); }
 
+            XmlNode maxLevelAttribute = heroNode.Attributes.GetNamedItem("max_level");
+
+            if (maxLevelAttribute != null)
+            { _maxLevel = BigInteger.Parse(maxLevelAttribute.Value); }
+
+            XmlNode rebornCountAttribute = heroNode.Attributes.GetNamedItem("reborn_count");
+
+            if (rebornCountAttribute != null)
+            { _rebornCount = BigInteger.Parse(rebornCountAttribute.Value); }
+
             ResetEasyCost();
 
 
@@ -84,6 +94,8 @@ public class HeroManager : Singleton<HeroManager>
         heroElement.SetAttribute("level", _level.ToString());
         heroElement.SetAttribute("power", _power.ToString());
         heroElement.SetAttribute("cost", _cost.ToString());
+        heroElement.SetAttribute("max_level", _maxLevel.ToString());
+        heroElement.SetAttribute("reborn_count", _rebornCount.ToString());
 
         GetSkill().Save(xmlDocument, heroElement);
         GetParts().Save(xmlDocument, heroElement);
