@@ -271,12 +271,12 @@ public class Boss : BaseObject
             SoundManager.Instance.Play("battle_enemy_hit");
         }
 
-        var damageValue = power;
         if (StageManager.Instance.GetCurrentMode() == StageManager.Mode.Boss)
         {
             var assassinBuff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.Assassin);
             power = power + (power * assassinBuff / 100);
         }
+        var damageValue = power;
 
         if (critical == true)
         {
