@@ -23,7 +23,7 @@ public class ShopForestAchievementTests : PlayTest
 		Assert.Equal(boss * 1000, Account.GetCurrentGold());
 		Assert.True(Host.Click("ShopIapButton#2"));         // instant kill
 		Host.Frames(30);
-		Assert.Equal("1-1 2/5", TextOf("TextStage"));
+		Assert.Equal(1, (int)Singleton<SystemManager>.Instance.GetEnemy());
 		Assert.Equal(0, (int)Account.GetCurrentIap());
 
 		Assert.True(Host.Click("ShopCashButton"));          // leaf pack: the store answers unpaid
