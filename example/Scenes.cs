@@ -258,7 +258,7 @@ public static class Scenes
 				if (f.FieldType == typeof(Sprite)) f.SetValue(c, new Sprite { name = name });
 				else if (f.FieldType == typeof(GameObject)) f.SetValue(c, UI<RectTransform>(name, c.transform).gameObject);
 				else if (f.FieldType == typeof(Text) || f.FieldType == typeof(Image) || f.FieldType == typeof(Button) || f.FieldType == typeof(InputField))
-					f.SetValue(c, c.gameObject.GetComponent(f.FieldType) is Button && f.FieldType == typeof(Button) && c is SkillIconItemUI ? c.gameObject.GetComponent(f.FieldType) : UIOf(f.FieldType, name, c.transform));
+					f.SetValue(c, UIOf(f.FieldType, name, c.transform));
 			}
 	}
 	static Component UIOf(Type type, string name, Transform parent)
