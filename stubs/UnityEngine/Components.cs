@@ -45,7 +45,6 @@ namespace UnityEngine
 		}
 		public AnimationClip GetClip(string name) { var s = _states.FirstOrDefault(x => x.clip.name == name); return s == null ? null : s.clip; }
 		public AnimationState this[string name] { get { return _states.FirstOrDefault(x => x.clip.name == name); } }
-		public int GetClipCount() { return _states.Count; }
 		public IEnumerator GetEnumerator() { return _states.ToList().GetEnumerator(); }
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string name)
@@ -55,11 +54,8 @@ namespace UnityEngine
 			_current = s; _startTime = Time.time;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
 		public void Stop() { _current = null; }
-		public void Stop(string name) { if (_current != null && _current.name == name) _current = null; }
 		public void Rewind() { _startTime = Time.time; }
-		public bool IsPlaying(string name) { return isPlaying && _current.name == name; }
 		public bool isPlaying
 		{
 			get
@@ -75,10 +71,7 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string _name;
-		public float normalizedTime;
 		public bool IsName(string name) { return _name == name || "Base Layer." + _name == name; }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + _name); } }
-		public int shortNameHash { get { return Animator.StringToHash(_name); } }
 	}
 
 	/// <summary>A state machine of named states, each lasting a time and then moving to its next state.</summary>
@@ -101,7 +94,6 @@ namespace UnityEngine
 		public void Stop() { _current = ""; }
 		public void Play(string state) { Play(state, 0); }
 		public void Play(string state, int layer) { if (state.StartsWith("Base Layer.")) state = state.Substring(11); _current = state; _startTime = Time.time; }
-		public void Play(int hash) { string s = _stateNames.FirstOrDefault(n => StringToHash("Base Layer." + n) == hash || StringToHash(n) == hash); if (s != null) Play(s); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			for (int guard = 0; guard < 16; guard++)
@@ -112,9 +104,7 @@ namespace UnityEngine
 				if (Time.time < end) break;
 				_current = _stateNext[i]; _startTime = end;
 			}
-			int k = _stateNames.IndexOf(_current);
-			float len = k < 0 || _stateLengths[k] <= 0 ? 1 : _stateLengths[k];
-			return new AnimatorStateInfo { _name = _current, normalizedTime = (Time.time - _startTime) / len };
+			return new AnimatorStateInfo { _name = _current };
 		}
 	}
 
@@ -127,12 +117,11 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute, playOnAwake;
-		public float volume = 1f, minDistance = 1f, maxDistance = 500f, pitch = 1f;
+		public bool loop;
+		public float volume = 1f, minDistance = 1f, maxDistance = 500f;
 		float _startTime = -1f;
 		public void Play() { _startTime = Time.time; }
 		public void Stop() { _startTime = -1f; }
-		public void PlayOneShot(AudioClip c) { }
 		public bool isPlaying { get { return clip != null && _startTime >= 0 && (loop || Time.time - _startTime < clip.length); } }
 	}
 
@@ -152,7 +141,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera") ?? Object.FindObjectOfType<Camera>(); } }
-		public float orthographicSize = 5f, fieldOfView = 60f;
 	}
 
 	public class Material : Object
@@ -162,8 +150,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material[] materials = { new Material() };
-		public Material material { get { return materials[0]; } }
-		public bool enabled = true;
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
@@ -176,7 +162,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 	public class Sprite : Object { }
 
@@ -184,7 +169,6 @@ namespace UnityEngine
 	{
 		public int sortingOrder;
 		public RenderMode renderMode;
-		public Camera worldCamera;
 	}
 	public class CanvasRenderer : Component { }
 }

@@ -290,7 +290,7 @@ namespace UnityEngine
 			g.layer = src.layer; g.tag = src.tag; g._activeSelf = src._activeSelf;
 			map[src] = g; map[src.transform] = g.transform;
 			g.transform.localPosition = src.transform.localPosition; g.transform.localRotation = src.transform.localRotation; g.transform.localScale = src.transform.localScale;
-			if (rect) { var a = (RectTransform)src.transform; var b = (RectTransform)g.transform; b.sizeDelta = a.sizeDelta; b.anchoredPosition = a.anchoredPosition; }
+			if (rect) { var a = (RectTransform)src.transform; var b = (RectTransform)g.transform; b.sizeDelta = a.sizeDelta; }
 			foreach (Component c in src._components)
 			{
 				if (c is Transform || c._destroyed) continue;

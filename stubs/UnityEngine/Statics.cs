@@ -31,10 +31,8 @@ namespace UnityEngine
 		/// <summary>The app's data folder; the save file goes beside it (FileManager takes its parent folder).</summary>
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "TapRpg", "files");
 		public static int targetFrameRate;
-		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
 		public static void LoadLevel(string name) { Engine._pendingLevel = name; }
 		public static void Quit() { Engine._quit = true; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	public struct Resolution { public int width, height; }
