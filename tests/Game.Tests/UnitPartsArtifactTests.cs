@@ -86,6 +86,11 @@ public class UnitPartsArtifactTests : PlayTest
 		for (int i = 0; i < 4; i++) Host.Click("HeroUpgradeButton");   // hero level 5 unlocks the oak staff
 		Assert.Equal("oak_staff", parts.GetMountName(GameData.Parts.Type.Weapon));
 		Assert.Equal(50, (int)Account.GetCurrentIap());
+
+		StageManager stage = Singleton<StageManager>.Instance;          // the third boss kill unlocks the crystal staff at once
+		for (int i = 0; i < 3000 && stage.GetBossKillCount() < 3; i++) { Host.Tap(); Host.Frames(2); }
+		Assert.Equal(3, (int)stage.GetBossKillCount());
+		Assert.Equal("crystal_staff", parts.GetMountName(GameData.Parts.Type.Weapon));
 	}
 
 	[Fact]

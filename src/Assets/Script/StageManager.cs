@@ -6,46 +6,46 @@ using System.Numerics;
 
 //! @class StageManager
 //! @note
-//! Stage flow: each stage has normal enemies then its boss (with a time limit),
-//! STAGE_MAX stages make an area, treasure boxes appear now and then
+//! ステージの流れを管理するクラス。ステージごとに普通の敵のあとに時間制限のあるボスが出て、
+//! STAGE_MAX個のステージでエリアになる。時々宝箱が出る
 public class StageManager : Singleton<StageManager> {
 
 	public enum Mode {
-		Normal,     // normal enemies of the stage
-		Boss,       // the stage's boss, timed
-		Special,    // treasure box, timed
-		Fail,       // boss failed: normal enemies until a rematch
+		Normal,     // ステージの普通の敵
+		Boss,       // ステージのボス、時間制限あり
+		Special,    // 宝箱、時間制限あり
+		Fail,       // ボス失敗: 再挑戦まで普通の敵
 	}
 
-    //! normal enemies before the boss
+    //! ボスの前の普通の敵の数
 	private const int _enemyCount = 5;
-    //! hp of the first enemy
+    //! 最初の敵のHP
 	private const int _defaultHp = 10;
-    //! hp growth per stage (x125/100)
+    //! ステージごとのHP上昇値(x125/100)
 	private const int _increaseHp = 125;
 	private const int _devideHp = 100;
-    //! boss hp = normal hp x
+    //! ボスのHP = 普通の敵のHP x
 	private const int _bossHpRate = 10;
-    //! treasure box hp = normal hp x
+    //! 宝箱のHP = 普通の敵のHP x
 	private const int _specialHpRate = 3;
-    //! gold = hp / 
+    //! コイン = HP / 
 	private const int _devideGold = 2;
-    //! boss gold = normal gold x
+    //! ボスのコイン = 普通の敵のコイン x
 	private const int _bossGoldRate = 10;
-    //! treasure box gold = normal gold x
+    //! 宝箱のコイン = 普通の敵のコイン x
 	private const int _specialGoldRate = 5;
-    //! boss time (ms)
+    //! ボスの制限時間(ms)
 	private const int _bossTime = 30000;
-    //! treasure box time (ms)
+    //! 宝箱の制限時間(ms)
 	private const int _specialTime = 10000;
-    //! boss time added by the rematch ad (ms)
+    //! 再挑戦の広告で加算するボスの時間(ms)
 	private const int _adIncreaseBossTime = 10000;
-    //! chance (%) of a treasure box after a normal enemy
+    //! 普通の敵のあとに宝箱が出る確率(%)
 	private const int _specialRate = 10;
-    //! chance (%) of leaves from a boss (+ BOSS_LEAF buff), and the leaves
+    //! ボスから葉が出る確率(%)(+ BOSS_LEAFバフ)と葉の数
 	private const int _bossIapRate = 50;
 	private const int _bossIap = 1;
-    //! chance (%) of leaves (instead of gold) from a treasure box, and the leaves
+    //! 宝箱から(コインの代わりに)葉が出る確率(%)と葉の数
 	private const int _specialIapRate = 20;
 	private const int _specialIap = 2;
 
@@ -77,7 +77,7 @@ public class StageManager : Singleton<StageManager> {
 		return _bossKillCount;
 	}
 
-    //! back to the first stage (the boss kill count is kept)
+    //! 最初のステージに戻す(ボスを倒した数はそのまま)
 	public void Initialize() {
 		_area = 1;
 		_stage = 1;
@@ -87,7 +87,7 @@ public class StageManager : Singleton<StageManager> {
 		_preMode = Mode.Normal;
 	}
 
-    //! @param node the "stage" element, null for a new game
+    //! @param node "stage"要素、新しいゲームはnull
 	public void Load(XmlNode node) {
 		Initialize();
 		_bossKillCount = 0;
@@ -115,7 +115,7 @@ public class StageManager : Singleton<StageManager> {
 		return element;
 	}
 
-    //! spawns the enemy of the current mode, then raises _changeEvent
+    //! 今のモードの敵を出して、_changeEventを呼ぶ
 	public void LoadStage() {
 		GameData.Unit.Data data = null;
 		BigInteger hp = GetHp();
@@ -143,13 +143,14 @@ public class StageManager : Singleton<StageManager> {
 		}
 	}
 
-    //! the dead enemy is counted, then the next enemy (or stage) comes
+    //! 倒した敵を数えて、次の敵(またはステージ)を出す
 	public void Clear() {
 		Mode next = _mode;
 		if(_mode == Mode.Boss) {
 			Singleton<SystemManager>.Instance.AddBoss();
 			Singleton<AchievementManager>.Instance.Add(GameData.Achievement.Type.BossKill, 1);
 			_bossKillCount++;
+			Singleton<HeroManager>.Instance.GetParts().Check();
 			_enemy = 0;
 			next = Mode.Normal;
 			if(_stage < Define.STAGE_MAX || _area < Define.AREA_MAX) {
@@ -184,7 +185,7 @@ public class StageManager : Singleton<StageManager> {
 		LoadStage();
 	}
 
-    //! boss time out or exit: normal enemies until a rematch; a treasure box runs away
+    //! ボスの時間切れか退出: 再挑戦まで普通の敵。宝箱は逃げる
 	public void Fail() {
 		Mode next = Mode.Fail;
 		if(_mode == Mode.Special) {
@@ -195,7 +196,7 @@ public class StageManager : Singleton<StageManager> {
 		LoadStage();
 	}
 
-    //! @param extraMs boss time added (ms)
+    //! @param extraMs 加算するボスの時間(ms)
 	public void Rematch(int extraMs) {
 		_preMode = _mode;
 		_mode = Mode.Boss;
@@ -207,7 +208,7 @@ public class StageManager : Singleton<StageManager> {
 		return _adIncreaseBossTime;
 	}
 
-    //! gold of the current enemy
+    //! 今の敵のコイン
 	public BigInteger GetCurrentGold() {
 		BigInteger gold = GetHp() / _devideGold;
 		if(_mode == Mode.Boss) {
@@ -218,12 +219,12 @@ public class StageManager : Singleton<StageManager> {
 		return gold;
 	}
 
-    //! gold of the current stage's boss
+    //! 今のステージのボスのコイン
 	public BigInteger GetCurrentBossGold() {
 		return GetHp() / _devideGold * _bossGoldRate;
 	}
 
-    //! leaves of a treasure box (0: gold instead)
+    //! 宝箱の葉(0: 代わりにコイン)
 	public BigInteger GetCurrentIap() {
 		if(UnityEngine.Random.Range(0, 100) < _specialIapRate) {
 			return _specialIap;
@@ -231,8 +232,8 @@ public class StageManager : Singleton<StageManager> {
 		return 0;
 	}
 
-    //! leaves of a boss
-    //! @param buff BOSS_LEAF buff (% added to the chance)
+    //! ボスの葉
+    //! @param buff BOSS_LEAFバフ(確率に加算する%)
 	public BigInteger GetCurrentIap(BigInteger buff) {
 		if(UnityEngine.Random.Range(0, 100) < buff + _bossIapRate) {
 			return _bossIap;
@@ -244,7 +245,7 @@ public class StageManager : Singleton<StageManager> {
 		return Resources.Load<Sprite>("Background/area_" + Convert.ToString(_area));
 	}
 
-    //! "area-stage", and "k/N" of the normal enemies
+    //! "エリア-ステージ"と普通の敵の"k/N"
 	public string CurrentStageToString() {
 		_stringBuilder.Remove(0, _stringBuilder.Length);
 		_stringBuilder.Append(_area);
@@ -259,7 +260,7 @@ public class StageManager : Singleton<StageManager> {
 		return _stringBuilder.ToString();
 	}
 
-    //! normal enemy hp of the current stage: _defaultHp x 1.25^(stage number - 1)
+    //! 今のステージの普通の敵のHP: _defaultHp x 1.25^(ステージ番号 - 1)
 	private BigInteger GetHp() {
 		int n = (_area - 1) * Define.STAGE_MAX + (_stage - 1);
 		return _defaultHp * BigInteger.Pow(_increaseHp, n) / BigInteger.Pow(_devideHp, n);
