@@ -107,8 +107,8 @@ public class BattleTests : PlayTest
 		var hp = Enemy.GetCurrentHp();
 		Host.Frames(30); // fever taps by itself
 		Assert.True(Enemy.GetCurrentHp() < hp);
-		// combo 1000 counts for TabGod as well as for the combo event
-		for (int i = 500; i < 1000; i++) combo.TabEvent();
+		// TabGod is counted once, at the 11th combo label (combo 1100)
+		for (int i = 500; i < 1100; i++) combo.TabEvent();
 		XmlElement totals = Singleton<AchievementManager>.Instance.Save(new XmlDocument());
 		Assert.Equal("2", totals.GetAttribute("ComboEvent"));
 		Assert.Equal("1", totals.GetAttribute("TabGod"));

@@ -204,7 +204,7 @@ public class ComboManager : Singleton<ComboManager>
             {
                 AchievementManager.Instance.Add(Achievement.Type.ComboEvent, 1);
             }
-            if (_currentComboCount % 1000 == 0)
+            else if (_currentComboCount % 1000 == 0)
             {
                 AchievementManager.Instance.Add(Achievement.Type.TabGod, 1);
             }
