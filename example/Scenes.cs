@@ -151,7 +151,10 @@ public static class Scenes
 		foreach (var c in new Component[] { ingame, resource, combo, notice, damage, reborn, unitInfo, unitReborn, sell, book, bossAd, fairyUI, adPopup, afforestInfo, option, parts })
 			Wire(c, c is IngameUI || c is ResourceUI ? "" : c.GetType().Name.Replace("UI", ""));
 		ingame._eventRewardButton.transform.SetParent(ingame._eventRewardUI.transform, false);   // the button is on the reward UI
-		Wire(UnityEngine.Object.FindObjectOfType<IngameAfforestUI>(), "Afforest");
+		var afforest = UnityEngine.Object.FindObjectOfType<IngameAfforestUI>();
+		Wire(afforest, "Afforest");
+		afforest._textAfforestAdCount.transform.SetParent(afforest._buttonAfforestAdButton.transform, false);   // the time-ad counts hide with their buttons
+		afforestInfo._timeAdCountText.transform.SetParent(afforestInfo._timeAdButton.transform, false);
 		Wire(UnityEngine.Object.FindObjectOfType<IngameFeverUI>(), "Fever");
 		foreach (SkillIconItemUI icon in skillBar.GetComponentsInChildren<SkillIconItemUI>()) Wire(icon, icon.name);
 

@@ -49,6 +49,9 @@ public class ShopForestAchievementTests : PlayTest
 		Host.Frames(3);
 		Assert.InRange(Forest.GetAfforestTimeSec(), wait / 2 - 2, wait / 2 + 1);
 		Assert.Equal("2", TextOf("AfforestInfoTimeAdCountText"));
+		for (int i = 0; i < 2; i++) { Assert.True(Host.Click("AfforestInfoTimeAdButton")); Host.Frames(3); }
+		Assert.Null(Find<UnityEngine.UI.Text>("AfforestInfoTimeAdCountText"));            // hidden with its button after the last time ad
+		Assert.Null(Find<UnityEngine.UI.Text>("AfforestTextAfforestAdCount"));
 
 		// The player comes back an hour later.
 		Host.Pause();
