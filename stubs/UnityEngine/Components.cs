@@ -7,14 +7,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
-	public class AnimationClip : Object, ICloneable
+	public class AnimationClip : Object
 	{
 		public float length = 1f;
 		public WrapMode wrapMode = WrapMode.Once;
-		public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
-		public object Clone() { return this; }
+		public bool isLooping { get { return wrapMode == WrapMode.Loop; } }
 	}
 
 	public class AnimationState
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public List<AnimationState> _states = new List<AnimationState>();
 		public AnimationClip clip;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool playAutomatically = true;
 		AnimationState _current;
 		float _startTime;
 
@@ -62,7 +60,7 @@ namespace UnityEngine
 			{
 				if (_current == null || !gameObject.activeInHierarchy) return false;
 				WrapMode m = _current.wrapMode != WrapMode.Default ? _current.wrapMode : wrapMode;
-				if (m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever) return true;
+				if (m == WrapMode.Loop) return true;
 				return Time.time - _startTime < _current.length / (_current.speed == 0 ? 1 : Math.Abs(_current.speed));
 			}
 		}
@@ -80,7 +78,6 @@ namespace UnityEngine
 		public List<string> _stateNames = new List<string>();
 		public List<float> _stateLengths = new List<float>();
 		public List<string> _stateNext = new List<string>();
-		public float speed = 1f;
 		string _current = "";
 		float _startTime;
 
@@ -92,8 +89,7 @@ namespace UnityEngine
 		}
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
 		public void Stop() { _current = ""; }
-		public void Play(string state) { Play(state, 0); }
-		public void Play(string state, int layer) { if (state.StartsWith("Base Layer.")) state = state.Substring(11); _current = state; _startTime = Time.time; }
+		public void Play(string state) { if (state.StartsWith("Base Layer.")) state = state.Substring(11); _current = state; _startTime = Time.time; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			for (int guard = 0; guard < 16; guard++)
@@ -134,7 +130,6 @@ namespace UnityEngine
 		public void Play() { _startTime = Time.time; }
 		public void Stop() { _startTime = -1f; }
 		public void Clear() { }
-		public bool isPlaying { get { return IsAlive(); } }
 		public bool IsAlive() { return _startTime >= 0 && (loop || Time.time - _startTime < duration); }
 	}
 
@@ -152,9 +147,8 @@ namespace UnityEngine
 		public Material[] materials = { new Material() };
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 
-	public enum TextureFormat { RGB24, RGBA32 }
+	public enum TextureFormat { RGB24 }
 	public class Texture2D : Object
 	{
 		public int width, height;

@@ -17,11 +17,6 @@ namespace UnityEngine
 			MethodInfo m = Engine.FindMethod(GetType(), methodName);
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
-		public void StopCoroutine(IEnumerator routine) { Engine._coroutines.RemoveAll(c => c._owner == this && c._stack.Contains(routine)); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; Engine._coroutines.Remove(routine); }
-		public void StopCoroutine(string methodName) { Engine._coroutines.RemoveAll(c => c._owner == this && c._method == methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -35,7 +30,6 @@ namespace UnityEngine
 		internal float _until;
 		internal int _frame;
 		internal bool _done;
-		internal string _method;
 	}
 
 	public static class Engine
@@ -168,8 +162,6 @@ namespace UnityEngine
 		{
 			var co = new Coroutine { _owner = owner, _frame = Time.frameCount };
 			if (routine == null) { co._done = true; return co; }
-			string n = routine.GetType().Name;
-			co._method = n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n;
 			co._stack.Push(routine);
 			_coroutines.Add(co);
 			Step(co);
@@ -265,7 +257,7 @@ namespace UnityEngine
 			return g;
 		}
 
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original)
 		{
 			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<Object, Object>();
@@ -278,7 +270,6 @@ namespace UnityEngine
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 				copy.transform.localPosition = src.transform.position;
 				copy.transform.localRotation = src.transform.rotation;
-				if (parent != null) copy.transform.SetParent(parent, false);
 			}
 			finally { EndDefer(); }
 			return map[original];

@@ -15,14 +15,13 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
-		public static float timeScale = 1f;
-		internal static void Advance(float dt) { deltaTime = dt * timeScale; time += deltaTime; realtimeSinceStartup += dt; frameCount++; }
-		internal static void Reset() { time = 0; deltaTime = 0; realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Advance(float dt) { deltaTime = dt; time += deltaTime; realtimeSinceStartup += dt; frameCount++; }
+		internal static void Reset() { time = 0; deltaTime = 0; realtimeSinceStartup = 0; frameCount = 0; }
 	}
 
-	public enum RuntimePlatform { WindowsEditor, OSXEditor, LinuxPlayer, IPhonePlayer, Android }
+	public enum RuntimePlatform { IPhonePlayer, Android }
 	public enum SystemLanguage { Korean, English }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay }
 
 	public static class Application
 	{
@@ -47,11 +46,10 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
-	public enum KeyCode { None, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 	public static class Input
 	{
 		public static Touch[] touches = new Touch[0];
@@ -87,7 +85,7 @@ namespace UnityEngine
 	{
 		/// <summary>Art the host installs: (path, type asked) -> asset, or null when there is none.</summary>
 		public static Func<string, Type, Object> Provider;
-		static readonly string[] TextExtensions = { ".xml", ".txt", ".bytes", ".json", ".csv" };
+		static readonly string[] TextExtensions = { ".xml" };
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
@@ -116,7 +114,6 @@ namespace UnityEngine
 	{
 		internal Dictionary<string, string> _fields = new Dictionary<string, string>();
 		public void AddField(string name, string value) { _fields[name] = value; }
-		public void AddField(string name, int value) { _fields[name] = value.ToString(); }
 		public byte[] data { get { return new FormUrlEncodedContent(_fields).ReadAsByteArrayAsync().Result; } }
 	}
 
@@ -125,7 +122,6 @@ namespace UnityEngine
 	{
 		static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly Task<string> _task;
-		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
 			_task = Task.Run(async () =>
@@ -134,15 +130,14 @@ namespace UnityEngine
 				{
 					HttpResponseMessage r = form == null ? await Client.GetAsync(url) : await Client.PostAsync(url, new FormUrlEncodedContent(form._fields));
 					string body = await r.Content.ReadAsStringAsync();
-					if (!r.IsSuccessStatusCode) { error = r.StatusCode.ToString(); return ""; }
+					if (!r.IsSuccessStatusCode) return "";
 					return body;
 				}
-				catch (Exception e) { error = e.Message; return ""; }
+				catch (Exception) { return ""; }
 			});
 		}
 		public bool isDone { get { return _task.IsCompleted; } }
 		public string text { get { return _task.Result; } }
-		public string error { get; private set; }
 		public void Dispose() { }
 	}
 }

@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	public class UnityEvent
 	{
@@ -86,21 +85,21 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		public enum InputType { Standard, AutoCorrect, Password }
+		public enum InputType { Standard }
 		public string text = "";
 		public InputType inputType;
 	}
 
 	public class CanvasScaler : Behaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public enum ScaleMode { ConstantPixelSize }
 		public ScaleMode uiScaleMode;
 		public float scaleFactor = 1f, referencePixelsPerUnit = 100f;
 	}
 
 	public class GraphicRaycaster : Behaviour
 	{
-		public enum BlockingObjects { None, TwoD, ThreeD, All }
+		public enum BlockingObjects { None }
 		public bool ignoreReversedGraphics = true;
 		public BlockingObjects blockingObjects;
 	}
