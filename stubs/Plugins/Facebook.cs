@@ -3,13 +3,12 @@
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 
 	public static class FB
 	{
 		public static bool IsInitialized { get; private set; }
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete = null)
 		{
 			IsInitialized = true;
 			if (onInitComplete != null)

@@ -1,6 +1,5 @@
 // Stand-in of the mobile plugin's native popups (AndroidMessage, AndroidDialog, IOSMessage, IOSDialog):
-// a popup prints its title and message. A dialog waits for the player's answer: the open one is
-// AndroidDialog.Current, and the host (or a test) answers it with Answer(result).
+// a popup prints its title and message.
 using System;
 using UnityEngine;
 
@@ -28,20 +27,10 @@ public class AndroidDialog
 {
 	public event Action<AndroidDialogResult> ActionComplete = delegate { };
 
-	public static AndroidDialog Current { get; private set; }
-
 	public static AndroidDialog Create(string title, string message, string yes, string no)
 	{
 		Debug.Log("[" + title + "] " + message + " (" + yes + " / " + no + ")");
-		Current = new AndroidDialog();
-		return Current;
-	}
-
-	public void Answer(AndroidDialogResult result)
-	{
-		if (Current == this)
-			Current = null;
-		ActionComplete(result);
+		return new AndroidDialog();
 	}
 }
 
