@@ -59,16 +59,6 @@ public class Host
 		}
 	}
 
-	/// <summary>Waits until the play scene has started (the loading scene goes on to it by itself).</summary>
-	public bool WaitForPlay(double timeout = 20)
-	{
-		var sw = Stopwatch.StartNew();
-		while (sw.Elapsed.TotalSeconds < timeout && (Engine.LoadedLevelName != "PlayScene" || GameObject.Find("PlayScene") == null || Time.frameCount < 3))
-			Wait(0.1);
-		Wait(0.2);
-		return Engine.LoadedLevelName == "PlayScene";
-	}
-
 	/// <summary>A touch on the play field: it begins on one frame and ends on the next.</summary>
 	public void Tap()
 	{

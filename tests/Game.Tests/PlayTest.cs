@@ -18,7 +18,6 @@ public abstract class PlayTest : IDisposable
 	protected void Start()
 	{
 		Host = new Host();
-		LoadingScene._step = LoadingScene.LOADING_STEP.LOAD_START; // static: a new process starts with it so
 		Host.Start(Data);
 		for (int i = 0; i < 600 && (Engine.LoadedLevelName != "PlayScene" || Time.frameCount < 5); i++) Host.Frames(1);
 		Host.Frames(10);
