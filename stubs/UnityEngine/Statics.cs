@@ -128,7 +128,7 @@ namespace UnityEngine
 			{
 				try
 				{
-					HttpResponseMessage r = form == null ? await Client.GetAsync(url) : await Client.PostAsync(url, new FormUrlEncodedContent(form._fields));
+					HttpResponseMessage r = await Client.PostAsync(url, new FormUrlEncodedContent(form._fields));
 					string body = await r.Content.ReadAsStringAsync();
 					if (!r.IsSuccessStatusCode) return "";
 					return body;
