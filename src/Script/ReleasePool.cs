@@ -26,6 +26,7 @@ public class ReleasePool : MonoBehaviour {
 	void OnEnable(){
 		_readyToDestroy = false;
 		_deltaTime = 0.0f;
+		_eventStart = false;
 
 		//시작 할때 애니메이션 초기화
 		//메인 오브젝트

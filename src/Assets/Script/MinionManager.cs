@@ -268,7 +268,7 @@ public class MinionManager : Singleton<MinionManager> {
 		BigInteger level    = GetLevel(slot);
 		BigInteger dps      = GetDPSForCalc(slot);
 
-		BigInteger nextDps  = LevelUpDPS(dps, NextLevel(level), level);
+		BigInteger nextDps  = (level == 0) ? new BigInteger(_increaseDPS) : LevelUpDPS(dps, NextLevel(level), level);
 		nextDps /= _devideDPS;
 
 		return nextDps;

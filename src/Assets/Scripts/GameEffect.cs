@@ -67,6 +67,7 @@ public class GameEffect : MonoBehaviour
 
         _data = data;
         _rotation = transform.rotation;
+        _billboard2DTransform = Camera.main.gameObject.transform;
 
         _instant = PoolManager.SpawnObject(data.Value._prefab);
         if (_instant != null)
@@ -121,6 +122,7 @@ public class GameEffect : MonoBehaviour
             }
         }
 
+        StopAllCoroutines();
         StartCoroutine(UpdateTransform());
         StartCoroutine(UpdateEffect());
     }

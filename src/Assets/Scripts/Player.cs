@@ -890,6 +890,7 @@ public class Player : AttackableObject
         else
         {
             mountActiveSkill = new MountActiveSkill(Singleton<DataManager>.Instance.GetHeroSkill(skillName), level);
+            mountActiveSkill.SetBuffTag(_buffTag);
             _mountActiveSkillList.Add(skillName, mountActiveSkill);
         }
     }
@@ -912,13 +913,6 @@ public class Player : AttackableObject
                         Singleton<ObjectManager>.Instance.CreateCoin(Money.Type.Gold, tabGold);
                     }
                 }
-            }
-
-            if (_mountActiveSkillList.ContainsKey("reinforceaura") && _mountActiveSkillList["reinforceaura"].GetCurrentState() == MountActiveSkill.State.Running)
-            {
-                BigInteger skillValue = Singleton<ObjectManager>.Instance.GetBuffSum(Attribute.Type.REINFORCEAURA_GOLD);
-                BigInteger tabGold = (_power * skillValue) / 100;
-                Singleton<ObjectManager>.Instance.CreateCoin(Money.Type.Gold, tabGold);
             }
         }
 
@@ -1045,7 +1039,6 @@ public class Player : AttackableObject
                         {
                             if (GameManager.LEAK)
                             {
-                                _dpsHelper.Add(power);
                                 _dpsHelper.Add(power);
                                 boss.Damage(weaponData.Value._name, this, power, isCritical);
                             }

@@ -171,7 +171,7 @@ public class Minion : AttackableObject {
         }
         
         var elapsedMilliseconds = _dpsWatch.ElapsedMilliseconds;
-        if (elapsedMilliseconds > _attackDelay + 1) {
+        if (elapsedMilliseconds > (_attackDelay + 1) * 1000) {
             elapsedMilliseconds = System.Convert.ToInt64(_attackDelay*1000);
         }
 

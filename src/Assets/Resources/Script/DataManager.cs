@@ -123,7 +123,7 @@ public class DataManager : Singleton<DataManager>
 								attributeTime = childNode.Attributes.GetNamedItem("time");
 								if (attributeTime != null)
 								{
-									effect._time = float.Parse(attributeTime.Value);
+									effect._time = float.Parse(attributeTime.Value, System.Globalization.CultureInfo.InvariantCulture);
 								}
 								if (effect._prefab == null)
 								{
@@ -185,7 +185,7 @@ public class DataManager : Singleton<DataManager>
 					weapon._type = GameData.Weapon.Convert.ToType(childNode.Attributes.GetNamedItem("type").Value);
 					weapon._startSound = childNode.Attributes.GetNamedItem("start_sound").Value;
 					weapon._endSound = childNode.Attributes.GetNamedItem("end_sound").Value;
-					weapon._speed = float.Parse(childNode.Attributes.GetNamedItem("speed").Value);
+					weapon._speed = float.Parse(childNode.Attributes.GetNamedItem("speed").Value, System.Globalization.CultureInfo.InvariantCulture);
 					XmlNodeList childList = childNode.ChildNodes;
                     foreach(XmlNode element in childList)
 					{

@@ -98,6 +98,11 @@ namespace GameData
                     return -1;
                 }
 
+                if(left._typeIndex > right._typeIndex)
+                {
+                    return 1;
+                }
+
                 return 0;
             }
         }

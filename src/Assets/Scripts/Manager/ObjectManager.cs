@@ -484,11 +484,12 @@ public class ObjectManager : Singleton<ObjectManager>
 			_auto.tag = "Auto";
 			_auto.layer = LayerMask.NameToLayer("Auto");
 			_auto.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
-			if (_auto.GetComponent<Auto>() == null)
+			_autoScript = _auto.GetComponent<Auto>();
+			if (_autoScript == null)
 			{
 				_autoScript = _auto.AddComponent<Auto>();
-				_autoScript.Initialize(data2);
 			}
+			_autoScript.Initialize(data2);
 			_auto.SetActive(value: false);
 		}
 		else if (GameManager.DEBUG)
@@ -640,7 +641,7 @@ public class ObjectManager : Singleton<ObjectManager>
 	public void InitTransform()
 	{
 		Transform transform = null;
-		transform = GameObject.Find("PlayerHeroTransform").GetComponent<Transform>();
+		transform = GameObject.Find("PlayerHeroTransform")?.GetComponent<Transform>();
 		if (transform != null)
 		{
 			if (_player != null)
@@ -659,7 +660,7 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 		if (_playerScript != null)
 		{
-			transform = GameObject.Find("WeaponTransform").GetComponent<Transform>();
+			transform = GameObject.Find("WeaponTransform")?.GetComponent<Transform>();
 			if (transform != null)
 			{
 				_playerScript.SetWeaponTransform(transform);
@@ -671,7 +672,7 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 		for (int i = 0; i < _minionArray.GetLength(0); i++)
 		{
-			transform = GameObject.Find("Slot_" + Convert.ToString(i + 1)).GetComponent<Transform>();
+			transform = GameObject.Find("Slot_" + Convert.ToString(i + 1))?.GetComponent<Transform>();
 			if (transform != null)
 			{
 				for (int j = 0; j < _minionArray.GetLength(1); j++)
@@ -695,7 +696,7 @@ public class ObjectManager : Singleton<ObjectManager>
 				Debug.LogError("can not found slot " + Convert.ToString(i + 1) + " transform");
 			}
 		}
-		transform = GameObject.Find("EnemyHeroTransform").GetComponent<Transform>();
+		transform = GameObject.Find("EnemyHeroTransform")?.GetComponent<Transform>();
 		if (transform != null)
 		{
 			foreach (KeyValuePair<string, BossObject> item in _bossDic)
@@ -721,14 +722,14 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 		if (_auto != null)
 		{
-			transform = GameObject.Find("AutoTransform").GetComponent<Transform>();
+			transform = GameObject.Find("AutoTransform")?.GetComponent<Transform>();
 			if (transform != null)
 			{
 				_auto.transform.position = transform.position;
 				_auto.transform.rotation = transform.rotation;
 			}
 		}
-		transform = GameObject.Find("CoinCreateTransform").GetComponent<Transform>();
+		transform = GameObject.Find("CoinCreateTransform")?.GetComponent<Transform>();
 		if (transform != null)
 		{
 			_coinTransform = transform;
@@ -930,7 +931,7 @@ public class ObjectManager : Singleton<ObjectManager>
 		int num = MinionManager.SlotToIndex(slot);
 		for (int i = 0; i < _minionArray.GetLength(1); i++)
 		{
-			if (_minionArray[num, i]._instant.activeSelf)
+			if (_minionArray[num, i] != null && _minionArray[num, i]._instant.activeSelf)
 			{
 				return _minionArray[num, i]._instant;
 			}

@@ -712,8 +712,10 @@ public class HeroManager : Singleton<HeroManager>
                     = GetLevel() + _increaseEasyLevel;
                 if (nextLevel > 1000)
                 { nextLevel = 1000 - GetLevel(); }
+                else
+                { nextLevel = _increaseEasyLevel; }
 
-                return _increaseEasyLevel;
+                return nextLevel;
             }
 
             private void ResetEasyCost()
@@ -733,7 +735,7 @@ public class HeroManager : Singleton<HeroManager>
             { return _easyCost / _devideCost; }
 
             public void EasyLevelUp()
-            { LevelUp(_increaseEasyLevel); }
+            { LevelUp((int)GetEasyLevel()); }
 
             private void LevelUp(int time)
             {
@@ -743,7 +745,7 @@ public class HeroManager : Singleton<HeroManager>
                 level = GetLevel();
 
                 BigInteger cost = 0;
-                if(level == NextLevel(0))
+                if(level == NextLevel(0 + (time - 1)))
                 { cost = FirstLevelUpCost(); }
                 else
                 { cost = GetCostForCalc(); }
