@@ -151,7 +151,11 @@ public class Host
 			case "type": if (parts.Length < 3 || !Type(parts[1], parts[2])) Console.WriteLine("(no input field " + arg + ")"); break;
 			case "key": if (arg == "escape") Key(KeyCode.Escape); break;
 			case "pause": Pause(); break;
-			case "wait": Wait(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "wait":
+				double seconds;
+				if (double.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) Wait(seconds);
+				else Console.WriteLine("(wait SECONDS: a number)");
+				break;
 			case "show": Console.WriteLine(Show()); break;
 			case "quit": return false;
 			default: Console.WriteLine("commands: tap, click NAME[#k], type NAME TEXT, key escape, pause, wait SECONDS, show, quit"); break;

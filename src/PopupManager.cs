@@ -27,8 +27,10 @@ public class PopupManager : Singleton<PopupManager>
 		if(Application.platform == RuntimePlatform.Android)
 		{
 			_androidMessagePopup = AndroidMessage.Create(title, message);
+			_androidMessagePopup.ActionComplete += OnAndroidMessageComplete;
 		}else if(Application.platform == RuntimePlatform.IPhonePlayer){
 			_iosMessagePopup = IOSMessage.Create(title, message);
+			_iosMessagePopup.OnComplete += OniOSMessageComplete;
 		}
 	}
 

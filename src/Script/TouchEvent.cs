@@ -51,8 +51,10 @@ public class TouchEvent : MonoBehaviour {
 								}
 							}else{
 								if(_touchMask == false){
-									PermissionTouch(touch);
-									
+									//앞의 결과도 마스크 밖이므로 한 터치는 한 번만 추가
+									if(j == 0){
+										PermissionTouch(touch);
+									}
 								}else{
 									blockMove = true;
 									break;
@@ -101,13 +103,13 @@ public class TouchEvent : MonoBehaviour {
 
 	void PermissionTouch(Touch touch){
 		if(touch.phase.Equals(TouchPhase.Began)){
-			_touchBeginList.Add(Input.mousePosition);
+			_touchBeginList.Add(touch.position);
 		}
 		if(touch.phase.Equals(TouchPhase.Moved) || touch.phase.Equals(TouchPhase.Stationary)){
-			_touchMoveList.Add(Input.mousePosition);
+			_touchMoveList.Add(touch.position);
 		}
 		if(touch.phase.Equals(TouchPhase.Ended)){
-			_touchEndList.Add(Input.mousePosition);
+			_touchEndList.Add(touch.position);
 		}
 		if(touch.phase.Equals(TouchPhase.Canceled)){
 		}

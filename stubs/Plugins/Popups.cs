@@ -1,5 +1,5 @@
 // Stand-in of the mobile plugin's native popups (AndroidMessage, AndroidDialog, IOSMessage, IOSDialog):
-// a popup prints its title and message.
+// a popup prints its title and message. Nobody taps a printed popup, so its completion events never fire.
 using System;
 using UnityEngine;
 
@@ -16,6 +16,8 @@ public enum AndroidDialogResult
 
 public class AndroidMessage
 {
+	public event Action<AndroidDialogResult> ActionComplete = delegate { };
+
 	public static AndroidMessage Create(string title, string message)
 	{
 		Debug.Log("[" + title + "] " + message);
@@ -36,6 +38,8 @@ public class AndroidDialog
 
 public class IOSMessage
 {
+	public event Action OnComplete = delegate { };
+
 	public static IOSMessage Create(string title, string message)
 	{
 		Debug.Log("[" + title + "] " + message);

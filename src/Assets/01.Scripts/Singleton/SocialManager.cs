@@ -102,7 +102,6 @@ public class SocialManager : Singleton<SocialManager>
         {
             if (GameManager.DEBUG)
                 Debug.Log("CreateNewSnapshot");
-            Singleton<LoadingUI>.Instance.SetActive(true);
             StartCoroutine(_googlePlayHelper.MakeScreenshotAndSaveGameData("PlantsAttack", DateTime.Now.ToString("MM/dd/yyyy H:mm:ss"), data, Singleton<SystemManager>.Instance.GetTime()));
         }
     }
@@ -464,6 +463,7 @@ public class SocialManager : Singleton<SocialManager>
             Texture2D Screenshot =  new Texture2D(width, hight, TextureFormat.RGB24, false);
             Screenshot.ReadPixels( new Rect(0f, 0f, width, hight), 0, 0);
             Screenshot.Apply();
+            Singleton<LoadingUI>.Instance.SetActive(true);
             GooglePlaySavedGamesManager.ActionGameSaveResult += ActionGameSaveResult;
             GooglePlaySavedGamesManager.instance.CreateNewSnapshot(name, description, Screenshot, data, playTime);   //Creating New Saved Game
             Destroy(Screenshot);

@@ -62,7 +62,7 @@ public class ADPopupUI : MonoBehaviour
         {
             if (dataArray[i] != null)
             {
-                if (rate <= dataArray[i]._rate)
+                if (rate < dataArray[i]._rate)
                 {
                     rate = i;
                     break;
@@ -82,7 +82,7 @@ public class ADPopupUI : MonoBehaviour
             {
                 if (_conceptImageArray[i] != null && _conceptImageArray[i].gameObject.name.Equals(System.Convert.ToString(_data._id)))
                 {
-                    _conceptImageArray[_data._id - 1].gameObject.SetActive(true);
+                    _conceptImageArray[i].gameObject.SetActive(true);
                     break;
                 }
             }

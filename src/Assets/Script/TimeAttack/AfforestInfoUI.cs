@@ -191,6 +191,7 @@ public class AfforestInfoUI : MonoBehaviour
                 _timeTitle.gameObject.SetActive(false);
                 _timeText.gameObject.SetActive(false);
                 _timeAdButton.gameObject.SetActive(false);
+                _currentTimeAdCount = -1;
 
                 _rewardButton.gameObject.SetActive(true);
                 _rewardAdButton.gameObject.SetActive(true);

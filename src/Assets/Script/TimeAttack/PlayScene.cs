@@ -149,7 +149,7 @@ public class PlayScene : MonoBehaviour
         Singleton<SoundManager>.Instance.StopBGM();
     }
 
-    private void OnDistroy()
+    private void OnDestroy()
     {
         StopBGM();
     }

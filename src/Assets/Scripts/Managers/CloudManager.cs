@@ -75,7 +75,7 @@ public class CloudManager : Singleton<CloudManager>
             {
                 if (OnLoadResult != null)
                 {
-                    OnLoadResult(true, Encoding.Default.GetString(data.bytesValue));
+                    OnLoadResult(true, Encoding.UTF8.GetString(data.bytesValue));
                     OnLoadResult = null;
                 }
             }
@@ -154,6 +154,7 @@ public class CloudManager : Singleton<CloudManager>
                 Debug.Log("Google Cloud Delete");
 
             GoogleCloudManager.instance.deleteState(0);
+            GoogleCloudManager.ActionStateDeleted -= OnStateDeleted;
             GoogleCloudManager.ActionStateDeleted += OnStateDeleted;
         }
 
@@ -206,7 +207,7 @@ public class CloudManager : Singleton<CloudManager>
 
                 if (OnLoadResult != null)
                 {
-                    OnLoadResult(false, result.stateDataString);
+                    OnLoadResult(true, result.stateDataString);
                     OnLoadResult = null;
                 }
             }
@@ -270,7 +271,7 @@ public class CloudManager : Singleton<CloudManager>
                 _iCloudHelper.SetData(data);
 
                 PopupManager.Instance.CreateMessagePoupup(
-                    StringManager.Instance.GetString("cloud_upload_result_success"),
+                    StringManager.Instance.GetString("cloud_upload_result_title"),
                     StringManager.Instance.GetString("cloud_upload_result_success"));
             }
             else

@@ -52,6 +52,7 @@ public class ArtifactItemUI : MonoBehaviour
         _nameText.text = _data._viewName;
         _infoText.text = GetInfoString(_data, level);
         _costText.text = _cost.ToUnitString();
+        _fullUpgrade = ( level == 10 );
 
         if( level == 10 )
         {
@@ -141,7 +142,7 @@ public class ArtifactItemUI : MonoBehaviour
         if( Singleton<AccountManager>.Instance.UsePoint(_cost) )
         {
             // AdbrixInApp
-            Singleton<AdbrixManager>.Instance.SetInAppActivity("HeroArtifact_Upgrade", name);
+            Singleton<AdbrixManager>.Instance.SetInAppActivity("HeroArtifact_Upgrade", _data._name);
 
             Singleton<HeroManager>.Instance.GetArtifact().GetMount(_data._name).Upgrade();
             Singleton<ObjectManager>.Instance.GetPlayerScript().AddArtifactBuff(_data._name);

@@ -626,9 +626,9 @@ public class OptionUI : MonoBehaviour
 										Singleton<AccountManager>.Instance.AddGold(resultValue);
 										Singleton<AccountManager>.Instance.Save();
 									}
-									Singleton<PopupManager>.Instance.CreateMessagePoupup(Singleton<StringManager>.Instance.GetString("coupon_result_title"), Singleton<StringManager>.Instance.GetString("coupon_complete_message"));
 								}
 							}
+							Singleton<PopupManager>.Instance.CreateMessagePoupup(Singleton<StringManager>.Instance.GetString("coupon_result_title"), Singleton<StringManager>.Instance.GetString("coupon_complete_message"));
 						}
 					}
 					else if (result._message.Equals(3))

@@ -127,7 +127,7 @@ public class GameManager : Singleton<GameManager>
 
         if (_set_resolution.Length > 0)
         {
-            Screen.SetResolution(_set_resolution[0].width, _set_resolution[0].height, true);
+            Screen.SetResolution(_set_resolution[_set_resolution.Length - 1].width, _set_resolution[_set_resolution.Length - 1].height, true);
         }
         else
         {

@@ -195,7 +195,7 @@ public class UnitItemUI : MonoBehaviour
             else
                 this.SetSummonStatus(false);
         }
-        else
+        else if (_state == State.Unlock)
         {
             if (_cost <= AccountManager.Instance.GetCurrentGold())
                 this.SetUpgradeStatus(true);
