@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +27,35 @@ public class BattleTests : PlayTest
 		Assert.Equal("HP 9", TextOf("TextHp"));
 		Assert.Equal(0.9f, Find<Image>("ImageHp").fillAmount, 2);
 		Assert.Equal("-1", TextOf("DamageText(Clone)"));
+
+		// two fingers lift at once: each is reported at its own place
+		var ends = new List<Vector2>();
+		Find<TouchEvent>("PlayScene")._touchEndEvent += touches => ends.AddRange(touches);
+		Input.touches = new[] { new Touch { position = new Vector2(10, 20), phase = TouchPhase.Ended }, new Touch { position = new Vector2(30, 40), phase = TouchPhase.Ended } };
+		Host.Frame();
+		Input.touches = new Touch[0];
+		Assert.Equal(new[] { new Vector2(10, 20), new Vector2(30, 40) }, ends);
+	}
+
+	[Fact]
+	public void EffectsStartAfreshEachTimeTheyAreUsed()
+	{
+		// a billboard effect faces the camera from its first frame
+		GameData.Effect.Data billboard = Singleton<DataManager>.Instance.GetEffectData("levelup").Value;
+		billboard._type = GameData.Effect.Type.Billbaord_2D;
+		Assert.NotNull(Singleton<ObjectManager>.Instance.CreateGameEffect(billboard, Vector3.zero, Quaternion.identity));
+		Host.Frames(2);
+		Assert.Empty(Engine.Exceptions);
+
+		// a pooled effect waits its event time again, then fades, each time it is taken from the pool
+		var fade = new GameObject("Fade").AddComponent<ReleasePool>();
+		fade._eventTime = 1; fade._visibilityTime = 1;
+		Host.Frames(130);
+		Assert.True(fade.CheckReadyToDestroy());
+		fade.gameObject.SetActive(false);
+		fade.gameObject.SetActive(true);
+		Host.Frames(90);
+		Assert.False(fade.CheckReadyToDestroy());
 	}
 
 	[Fact]

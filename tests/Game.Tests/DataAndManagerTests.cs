@@ -23,6 +23,9 @@ public class DataAndManagerTests : PlayTest
 		Parts.Data weapon = data.GetPartsList(Parts.Type.Weapon).First();
 		Assert.True(weapon._attribute.HasValue);
 		Assert.NotEmpty(weapon._viewName);
+		var parts = data.GetPartsList(Parts.Type.Weapon).AsEnumerable().Reverse().ToList();
+		parts.Sort(new Parts.Sort());
+		Assert.Equal(new[] { 1, 2, 3 }, parts.Select(p => p._typeIndex));
 
 		for (int slot = 1; slot <= Define.UNIT_SLOT_MAX; slot++)
 		{
@@ -32,6 +35,13 @@ public class DataAndManagerTests : PlayTest
 			Assert.All(slotData._detailList, d => Assert.Equal(Unit.Type.Minion, data.GetUnitData(d._unitName)._type));
 		}
 		Assert.All(data.GetEffectArry(), e => Assert.NotNull(data.GetEffectPrefab(e._name)));
+
+		// a device with a decimal comma reads the data's dotted decimals alike
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { data.LoadEffectData(); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		Assert.Equal(0.5f, data.GetEffectData("mage_hit").Value._time);
 
 		StringManager strings = Singleton<StringManager>.Instance;
 		Assert.NotEmpty(strings.GetString("fold"));

@@ -73,6 +73,38 @@ public class HeroTests : PlayTest
 	}
 
 	[Fact]
+	public void TheReinforceAuraPaysItsTapGoldOnceATap()
+	{
+		Hero.GetSkill().LevelUp("reinforceaura");
+		Player player = Singleton<ObjectManager>.Instance.GetPlayerScript();
+		player.UseActiveSkill("reinforceaura");
+		Assert.Equal(Player.MountActiveSkill.State.Running, player.FindMountActiveSkill("reinforceaura").GetCurrentState());
+		player.AddBuff("test", "aura_gold", null, Attribute.Type.REINFORCEAURA_GOLD, 0, 1000, -1);
+		var gold = Account.GetCurrentGold() + player._power * 10;
+		Host.Tap();
+		Host.Frames(120);
+		Assert.Equal(gold, Account.GetCurrentGold());
+	}
+
+	[Fact]
+	public void AnActiveSkillsTenLevelsStartAtTheUnlockPriceAndStopAtTheTopLevel()
+	{
+		HeroManager.Skill skills = Hero.GetSkill();
+		for (int i = 0; i < 10; i++) skills.LevelUp("berserker");
+		var cost = skills.GetCost("berserker");
+		skills.Reborn();
+		skills.EasyLevelUp("berserker");
+		Assert.Equal(10, (int)skills.GetLevel("berserker"));
+		Assert.Equal(cost, skills.GetCost("berserker"));
+
+		for (int i = 0; i < 98; i++) skills.EasyLevelUp("berserker");
+		for (int i = 0; i < 5; i++) skills.LevelUp("berserker");
+		Assert.Equal(5, (int)skills.GetEasyLevel("berserker"));
+		skills.EasyLevelUp("berserker");
+		Assert.Equal(1000, (int)skills.GetLevel("berserker"));
+	}
+
+	[Fact]
 	public void RebornResetsHeroAndMinionsForPoints_KeptAfterARestart()
 	{
 		for (int slot = 1; slot <= 6; slot++)

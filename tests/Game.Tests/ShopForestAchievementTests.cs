@@ -73,6 +73,15 @@ public class ShopForestAchievementTests : PlayTest
 		Assert.Equal(1, Forest.GetTabCount());
 		Assert.Equal("0", TextOf("AfforestTextAfforestTabCount"));
 		Assert.False(Host.Click("AfforestInfoRewardButton"));   // the wait starts again
+
+		// the next hour passes with the popup open: after that reward the time ads are offered again
+		XmlElement now = Forest.Save(new XmlDocument());
+		now.SetAttribute("start_time", (long.Parse(now.GetAttribute("start_time")) - 3600 * 1000L).ToString());
+		Forest.Load(now);
+		Host.Frames(1);
+		Assert.True(Host.Click("AfforestInfoRewardButton"));
+		Host.Frames(1);
+		Assert.True(Host.Click("AfforestInfoTimeAdButton"));
 	}
 
 	[Fact]

@@ -17,7 +17,9 @@ public class UnitPartsArtifactTests : PlayTest
 		Account.AddGold(100000);
 		Host.Frames(1);
 		string hp = TextOf("TextHp");
+		BigInteger next = Units.GetNextDPS(1);                         // what the summon will give
 		Assert.True(Host.Click("UnitSummonButton"));
+		Assert.Equal(next, Units.GetDPS(1));
 		Assert.Equal(99980, (int)Account.GetCurrentGold());
 		Assert.Equal("1", TextOf("UnitLevelLable"));
 		Assert.Equal("21", TextOf("UnitUpgradeCostLabel"));
@@ -49,6 +51,8 @@ public class UnitPartsArtifactTests : PlayTest
 		for (int i = 0; i < 100; i++) Assert.True(Host.Click("UnitEasyButton"));
 		Assert.Equal(1000, (int)Units.GetLevel(1));
 		BigInteger half = Units.GetDPS(1) / 2;
+		Host.Frames(1);
+		Assert.Equal("UnitRebornSprite", Find<UnityEngine.UI.Image>("UnitRoundImage").overrideSprite.name);
 
 		Assert.True(Host.Click("UnitRebornButton"));
 		Assert.Equal("DPS " + half.ToUnitString(), TextOf("UnitRebornDpsText"));
