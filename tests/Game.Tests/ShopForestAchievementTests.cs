@@ -54,12 +54,12 @@ public class ShopForestAchievementTests : PlayTest
 		Assert.Null(Find<UnityEngine.UI.Text>("AfforestTextAfforestAdCount"));
 
 		// The player comes back an hour later.
+		void StartedAnHourEarlier(XmlElement forest) => forest.SetAttribute("start_time", (long.Parse(forest.GetAttribute("start_time")) - 3600 * 1000L).ToString());
 		Host.Pause();
 		string file = Path.Combine(Data, "temp.xml");
 		var save = new XmlDocument();
 		save.LoadXml(File.ReadAllText(file));
-		var forest = (XmlElement)save.SelectSingleNode("account/afforest");
-		forest.SetAttribute("start_time", (long.Parse(forest.GetAttribute("start_time")) - 3600 * 1000L).ToString());
+		StartedAnHourEarlier((XmlElement)save.SelectSingleNode("account/afforest"));
 		File.WriteAllText(file, save.OuterXml);
 		Start();
 
@@ -76,7 +76,7 @@ public class ShopForestAchievementTests : PlayTest
 
 		// the next hour passes with the popup open: after that reward the time ads are offered again
 		XmlElement now = Forest.Save(new XmlDocument());
-		now.SetAttribute("start_time", (long.Parse(now.GetAttribute("start_time")) - 3600 * 1000L).ToString());
+		StartedAnHourEarlier(now);
 		Forest.Load(now);
 		Host.Frames(1);
 		Assert.True(Host.Click("AfforestInfoRewardButton"));
