@@ -61,7 +61,7 @@ public class ObjectManager : Singleton<ObjectManager>
 			_maxTime = 0;
 			for (int i = 0; i < _effect.Count; i++)
 			{
-				if ((bool)_effect[i])
+				if (_effect[i])
 				{
 					_effect[i] = null;
 				}
@@ -148,19 +148,19 @@ public class ObjectManager : Singleton<ObjectManager>
 
 	private Dictionary<GameObject, EffectInfo> _effectInfoDic = new Dictionary<GameObject, EffectInfo>();
 
-	private Minion[] _activeMinionArray = new Minion[6];
+	private Minion[] _activeMinionArray = new Minion[Define.UNIT_SLOT_MAX];
 
 	private Dictionary<string, BossObject> _bossDic = new Dictionary<string, BossObject>();
 
-	private MinionObject[,] _minionArray = new MinionObject[6, 10];
+	private MinionObject[,] _minionArray = new MinionObject[Define.UNIT_SLOT_MAX, Define.UNIT_LEVEL_MAX];
 
 	private Transform _coinTransform;
 
-	private Coin[] _coinArray = new Coin[300];
+	private Coin[] _coinArray = new Coin[Define.COIN_MAX];
 
-	private Weapon[] _weaponArray = new Weapon[100];
+	private Weapon[] _weaponArray = new Weapon[Define.WEAPON_MAX];
 
-	private GameEffect[] _effectArray = new GameEffect[200];
+	private GameEffect[] _effectArray = new GameEffect[Define.EFFECT_MAX];
 
 	private List<ObjectBuff> _slotBuffs = new List<ObjectBuff>();
 
@@ -260,9 +260,9 @@ public class ObjectManager : Singleton<ObjectManager>
 				}
 			}
 		}
-		GameData.Unit.Data[] unitArray = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.Enemy);
-		GameData.Unit.Data[] unitArray2 = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.EnemyBoss);
-		GameData.Unit.Data[] unitArray3 = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.Special);
+		GameData.Unit.Data[] enemyArray = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.Enemy);
+		GameData.Unit.Data[] enemyBossArray = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.EnemyBoss);
+		GameData.Unit.Data[] specialArray = Singleton<DataManager>.Instance.GetUnitArray(GameData.Unit.Type.Special);
 		GameObject gameObject = null;
 		foreach (KeyValuePair<string, BossObject> item in _bossDic)
 		{
@@ -281,9 +281,9 @@ public class ObjectManager : Singleton<ObjectManager>
 			}
 		}
 		_bossDic.Clear();
-		for (int k = 0; k < unitArray.Length; k++)
+		for (int k = 0; k < enemyArray.Length; k++)
 		{
-			data = unitArray[k];
+			data = enemyArray[k];
 			if (data != null && data._gameObject != null && !_bossDic.ContainsKey(data._name))
 			{
 				BossObject bossObject = new BossObject();
@@ -301,63 +301,63 @@ public class ObjectManager : Singleton<ObjectManager>
 				_bossDic.Add(data._name, bossObject);
 			}
 		}
-		for (int l = 0; l < unitArray2.Length; l++)
+		for (int l = 0; l < enemyBossArray.Length; l++)
 		{
-			data = unitArray2[l];
+			data = enemyBossArray[l];
 			if (data != null && data._gameObject != null && !_bossDic.ContainsKey(data._name))
 			{
-				BossObject bossObject2 = new BossObject();
-				bossObject2._instant = UnityEngine.Object.Instantiate(data._gameObject);
-				bossObject2._instant.name = data._name;
-				bossObject2._instant.tag = "Enemy";
-				bossObject2._instant.layer = LayerMask.NameToLayer("GameObject");
-				bossObject2._instant.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
-				bossObject2._script = bossObject2._instant.GetComponent<Boss>();
-				if (bossObject2._script == null)
+				BossObject bossObject = new BossObject();
+				bossObject._instant = UnityEngine.Object.Instantiate(data._gameObject);
+				bossObject._instant.name = data._name;
+				bossObject._instant.tag = "Enemy";
+				bossObject._instant.layer = LayerMask.NameToLayer("GameObject");
+				bossObject._instant.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
+				bossObject._script = bossObject._instant.GetComponent<Boss>();
+				if (bossObject._script == null)
 				{
-					bossObject2._script = bossObject2._instant.AddComponent<Boss>();
+					bossObject._script = bossObject._instant.AddComponent<Boss>();
 				}
-				bossObject2._script.CreateShadow(data._name);
-				_bossDic.Add(data._name, bossObject2);
+				bossObject._script.CreateShadow(data._name);
+				_bossDic.Add(data._name, bossObject);
 			}
 		}
-		for (int m = 0; m < unitArray3.Length; m++)
+		for (int m = 0; m < specialArray.Length; m++)
 		{
-			data = unitArray3[m];
+			data = specialArray[m];
 			if (data != null && data._gameObject != null && !_bossDic.ContainsKey(data._name))
 			{
-				BossObject bossObject3 = new BossObject();
-				bossObject3._instant = UnityEngine.Object.Instantiate(data._gameObject);
-				bossObject3._instant.name = data._name;
-				bossObject3._instant.tag = "Enemy";
-				bossObject3._instant.layer = LayerMask.NameToLayer("GameObject");
-				bossObject3._instant.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
-				bossObject3._script = bossObject3._instant.GetComponent<Boss>();
-				if (bossObject3._script == null)
+				BossObject bossObject = new BossObject();
+				bossObject._instant = UnityEngine.Object.Instantiate(data._gameObject);
+				bossObject._instant.name = data._name;
+				bossObject._instant.tag = "Enemy";
+				bossObject._instant.layer = LayerMask.NameToLayer("GameObject");
+				bossObject._instant.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
+				bossObject._script = bossObject._instant.GetComponent<Boss>();
+				if (bossObject._script == null)
 				{
-					bossObject3._script = bossObject3._instant.AddComponent<Boss>();
+					bossObject._script = bossObject._instant.AddComponent<Boss>();
 				}
-				bossObject3._script.CreateShadow(data._name);
-				_bossDic.Add(data._name, bossObject3);
+				bossObject._script.CreateShadow(data._name);
+				_bossDic.Add(data._name, bossObject);
 			}
 		}
 		_effectInfoDic.Clear();
 		GameData.Effect.Data[] effectArry = Singleton<DataManager>.Instance.GetEffectArry();
 		List<GameObject> list = new List<GameObject>();
-		int num = 0;
+		int pooledCount = 0;
 		for (int n = 0; n < effectArry.Length; n++)
 		{
-			num = PoolManager.CountObject(effectArry[n]._prefab);
-			if (num != effectArry[n]._count)
+			pooledCount = PoolManager.CountObject(effectArry[n]._prefab);
+			if (pooledCount != effectArry[n]._count)
 			{
-				PoolManager.WarmPool(effectArry[n]._prefab, effectArry[n]._count - num);
+				PoolManager.WarmPool(effectArry[n]._prefab, effectArry[n]._count - pooledCount);
 				list.Clear();
 			}
-			for (int num2 = 0; num2 < effectArry[n]._count; num2++)
+			for (int j = 0; j < effectArry[n]._count; j++)
 			{
 				gameObject = PoolManager.SpawnObject(effectArry[n]._prefab);
 				list.Add(gameObject);
-				if (!(gameObject != null))
+				if (gameObject == null)
 				{
 					continue;
 				}
@@ -365,10 +365,10 @@ public class ObjectManager : Singleton<ObjectManager>
 				{
 					_effectInfoDic.Remove(gameObject);
 				}
-				EffectInfo value = default(EffectInfo);
-				value._animatorList = new List<Animator>();
-				value._animationList = new List<Animation>();
-				value._particleSystemList = new List<ParticleSystem>();
+				EffectInfo effectInfo = default(EffectInfo);
+				effectInfo._animatorList = new List<Animator>();
+				effectInfo._animationList = new List<Animation>();
+				effectInfo._particleSystemList = new List<ParticleSystem>();
 				if (effectArry[n]._type == GameData.Effect.Type.Billboard)
 				{
 					gameObject.layer = LayerMask.NameToLayer("BillboardEffect");
@@ -381,64 +381,64 @@ public class ObjectManager : Singleton<ObjectManager>
 				{
 					gameObject.layer = LayerMask.NameToLayer("GameEffect");
 				}
-				Animator component = gameObject.GetComponent<Animator>();
-				if (component != null)
+				Animator animator = gameObject.GetComponent<Animator>();
+				if (animator != null)
 				{
-					value._animatorList.Add(component);
+					effectInfo._animatorList.Add(animator);
 				}
-				Animator[] componentsInChildren = gameObject.GetComponentsInChildren<Animator>();
-				for (int num3 = 0; num3 < componentsInChildren.Length; num3++)
+				Animator[] childAnimators = gameObject.GetComponentsInChildren<Animator>();
+				for (int k = 0; k < childAnimators.Length; k++)
 				{
-					if (componentsInChildren[num3] != null)
+					if (childAnimators[k] != null)
 					{
-						value._animatorList.Add(componentsInChildren[num3]);
+						effectInfo._animatorList.Add(childAnimators[k]);
 					}
 				}
-				Animation component2 = gameObject.GetComponent<Animation>();
-				if (component2 != null)
+				Animation animation = gameObject.GetComponent<Animation>();
+				if (animation != null)
 				{
-					value._animationList.Add(component2);
+					effectInfo._animationList.Add(animation);
 				}
-				Animation[] componentsInChildren2 = gameObject.GetComponentsInChildren<Animation>();
-				for (int num4 = 0; num4 < componentsInChildren2.Length; num4++)
+				Animation[] childAnimations = gameObject.GetComponentsInChildren<Animation>();
+				for (int k = 0; k < childAnimations.Length; k++)
 				{
-					if (componentsInChildren2[num4] != null)
+					if (childAnimations[k] != null)
 					{
-						value._animationList.Add(componentsInChildren2[num4]);
+						effectInfo._animationList.Add(childAnimations[k]);
 					}
 				}
-				ParticleSystem component3 = gameObject.GetComponent<ParticleSystem>();
-				if (component3 != null)
+				ParticleSystem particleSystem = gameObject.GetComponent<ParticleSystem>();
+				if (particleSystem != null)
 				{
-					value._particleSystemList.Add(component3);
+					effectInfo._particleSystemList.Add(particleSystem);
 				}
-				ParticleSystem[] componentsInChildren3 = gameObject.GetComponentsInChildren<ParticleSystem>();
-				for (int num5 = 0; num5 < componentsInChildren3.Length; num5++)
+				ParticleSystem[] childParticleSystems = gameObject.GetComponentsInChildren<ParticleSystem>();
+				for (int k = 0; k < childParticleSystems.Length; k++)
 				{
-					if (componentsInChildren3[num5] != null)
+					if (childParticleSystems[k] != null)
 					{
-						value._particleSystemList.Add(componentsInChildren3[num5]);
+						effectInfo._particleSystemList.Add(childParticleSystems[k]);
 					}
 				}
-				_effectInfoDic.Add(gameObject, value);
+				_effectInfoDic.Add(gameObject, effectInfo);
 			}
-			for (int num6 = 0; num6 < list.Count; num6++)
+			for (int j = 0; j < list.Count; j++)
 			{
-				if (list[num6] != null)
+				if (list[j] != null)
 				{
-					PoolManager.ReleaseObject(list[num6]);
+					PoolManager.ReleaseObject(list[j]);
 				}
 			}
 		}
-		for (int num7 = 0; num7 < _effectArray.Length; num7++)
+		for (int i = 0; i < _effectArray.Length; i++)
 		{
-			if (_effectArray[num7] != null)
+			if (_effectArray[i] != null)
 			{
-				if (_effectArray[num7].gameObject != null)
+				if (_effectArray[i].gameObject != null)
 				{
-					UnityEngine.Object.DestroyImmediate(_effectArray[num7].gameObject);
+					UnityEngine.Object.DestroyImmediate(_effectArray[i].gameObject);
 				}
-				_effectArray[num7] = null;
+				_effectArray[i] = null;
 			}
 			gameObject = new GameObject();
 			gameObject.name = "GameEffect";
@@ -448,18 +448,18 @@ public class ObjectManager : Singleton<ObjectManager>
 			gameObject.transform.localPosition = Vector3.zero;
 			gameObject.transform.localRotation = Quaternion.identity;
 			gameObject.transform.localScale = Vector3.one;
-			_effectArray[num7] = gameObject.AddComponent<GameEffect>();
-			_effectArray[num7].gameObject.SetActive(value: false);
+			_effectArray[i] = gameObject.AddComponent<GameEffect>();
+			_effectArray[i].gameObject.SetActive(value: false);
 		}
-		for (int num8 = 0; num8 < _weaponArray.Length; num8++)
+		for (int i = 0; i < _weaponArray.Length; i++)
 		{
-			if (_weaponArray[num8] != null)
+			if (_weaponArray[i] != null)
 			{
-				if (_weaponArray[num8].gameObject != null)
+				if (_weaponArray[i].gameObject != null)
 				{
-					UnityEngine.Object.Destroy(_weaponArray[num8].gameObject);
+					UnityEngine.Object.Destroy(_weaponArray[i].gameObject);
 				}
-				_weaponArray[num8] = null;
+				_weaponArray[i] = null;
 			}
 			gameObject = new GameObject();
 			gameObject.name = "Weapon";
@@ -469,17 +469,17 @@ public class ObjectManager : Singleton<ObjectManager>
 			gameObject.transform.localPosition = Vector3.zero;
 			gameObject.transform.localRotation = Quaternion.identity;
 			gameObject.transform.localScale = Vector3.one;
-			_weaponArray[num8] = gameObject.AddComponent<Weapon>();
-			_weaponArray[num8].gameObject.SetActive(value: false);
+			_weaponArray[i] = gameObject.AddComponent<Weapon>();
+			_weaponArray[i].gameObject.SetActive(value: false);
 		}
-		if (Singleton<DataManager>.Instance.GetUnitData("gar") is GameData.Unit.Data data2)
+		if (Singleton<DataManager>.Instance.GetUnitData("gar") is GameData.Unit.Data autoData)
 		{
 			if (_auto != null)
 			{
 				UnityEngine.Object.Destroy(_auto);
 				_auto = null;
 			}
-			_auto = UnityEngine.Object.Instantiate(data2._gameObject);
+			_auto = UnityEngine.Object.Instantiate(autoData._gameObject);
 			_auto.name = "Auto";
 			_auto.tag = "Auto";
 			_auto.layer = LayerMask.NameToLayer("Auto");
@@ -489,7 +489,7 @@ public class ObjectManager : Singleton<ObjectManager>
 			{
 				_autoScript = _auto.AddComponent<Auto>();
 			}
-			_autoScript.Initialize(data2);
+			_autoScript.Initialize(autoData);
 			_auto.SetActive(value: false);
 		}
 		else if (GameManager.DEBUG)
@@ -499,23 +499,23 @@ public class ObjectManager : Singleton<ObjectManager>
 		_goldPrefab = Resources.Load("Etc/Prefabs/gold") as GameObject;
 		if (_goldPrefab != null && PoolManager.CountObject(_goldPrefab) == 0)
 		{
-			PoolManager.WarmPool(_goldPrefab, 300);
+			PoolManager.WarmPool(_goldPrefab, Define.COIN_MAX);
 		}
 		_leafPrefab = Resources.Load("Etc/Prefabs/leaf") as GameObject;
 		if (_leafPrefab != null && PoolManager.CountObject(_leafPrefab) == 0)
 		{
-			PoolManager.WarmPool(_leafPrefab, 300);
+			PoolManager.WarmPool(_leafPrefab, Define.COIN_MAX);
 		}
 		Coin coin = null;
-		for (int num9 = 0; num9 < _coinArray.Length; num9++)
+		for (int i = 0; i < _coinArray.Length; i++)
 		{
-			if (_coinArray[num9] != null)
+			if (_coinArray[i] != null)
 			{
-				if (_coinArray[num9].gameObject != null)
+				if (_coinArray[i].gameObject != null)
 				{
-					UnityEngine.Object.DestroyImmediate(_coinArray[num9].gameObject);
+					UnityEngine.Object.DestroyImmediate(_coinArray[i].gameObject);
 				}
-				_coinArray[num9] = null;
+				_coinArray[i] = null;
 			}
 			gameObject = new GameObject();
 			gameObject.name = "Coin";
@@ -526,7 +526,7 @@ public class ObjectManager : Singleton<ObjectManager>
 			gameObject.transform.localScale = Vector3.one;
 			coin = gameObject.AddComponent<Coin>();
 			coin.Initialize(_goldPrefab, _leafPrefab);
-			_coinArray[num9] = coin;
+			_coinArray[i] = coin;
 		}
 	}
 
@@ -610,7 +610,6 @@ public class ObjectManager : Singleton<ObjectManager>
 		}
 		for (int j = 0; j < _minionArray.GetLength(0); j++)
 		{
-			int slot = MinionManager.IndexToSlot(j);
 			for (int k = 0; k < _minionArray.GetLength(1); k++)
 			{
 				if (_minionArray[j, k] != null)
@@ -782,7 +781,7 @@ public class ObjectManager : Singleton<ObjectManager>
 	{
 		ReleaseAllMinion();
 		int slot = 0;
-		BigInteger bigInteger = new BigInteger(0L);
+		BigInteger level = new BigInteger(0L);
 		Minion minion = null;
 		GameData.UnitSlot.Data unitSlotData = null;
 		GameData.UnitSlot.Data.Detail detail = null;
@@ -794,12 +793,12 @@ public class ObjectManager : Singleton<ObjectManager>
 			{
 				continue;
 			}
-			bigInteger = Singleton<MinionManager>.Instance.GetLevel(slot);
-			if (bigInteger <= 0)
+			level = Singleton<MinionManager>.Instance.GetLevel(slot);
+			if (level <= 0)
 			{
 				continue;
 			}
-			detail = unitSlotData.GetDetail(bigInteger);
+			detail = unitSlotData.GetDetail(level);
 			if (detail != null)
 			{
 				_minionArray[i, detail._id - 1]._instant.SetActive(value: true);
@@ -859,7 +858,7 @@ public class ObjectManager : Singleton<ObjectManager>
 				continue;
 			}
 			BigInteger level = Singleton<MinionManager>.Instance.GetLevel(slot);
-			if (!(level > 0))
+			if (level <= 0)
 			{
 				continue;
 			}
@@ -928,12 +927,12 @@ public class ObjectManager : Singleton<ObjectManager>
 
 	public GameObject GetMinion(int slot)
 	{
-		int num = MinionManager.SlotToIndex(slot);
+		int index = MinionManager.SlotToIndex(slot);
 		for (int i = 0; i < _minionArray.GetLength(1); i++)
 		{
-			if (_minionArray[num, i] != null && _minionArray[num, i]._instant.activeSelf)
+			if (_minionArray[index, i] != null && _minionArray[index, i]._instant.activeSelf)
 			{
-				return _minionArray[num, i]._instant;
+				return _minionArray[index, i]._instant;
 			}
 		}
 		return null;
@@ -941,12 +940,12 @@ public class ObjectManager : Singleton<ObjectManager>
 
 	public Minion GetMinionScript(int slot)
 	{
-		int num = MinionManager.SlotToIndex(slot);
+		int index = MinionManager.SlotToIndex(slot);
 		for (int i = 0; i < _minionArray.GetLength(1); i++)
 		{
-			if (_minionArray[num, i] != null && _minionArray[num, i]._instant.activeSelf)
+			if (_minionArray[index, i] != null && _minionArray[index, i]._instant.activeSelf)
 			{
-				return _minionArray[num, i]._script;
+				return _minionArray[index, i]._script;
 			}
 		}
 		return null;
@@ -1013,17 +1012,17 @@ public class ObjectManager : Singleton<ObjectManager>
 
 	public void CreateMinion(int slot, bool reborn = false)
 	{
-		int num = MinionManager.SlotToIndex(slot);
-		_activeMinionArray[num] = null;
+		int index = MinionManager.SlotToIndex(slot);
+		_activeMinionArray[index] = null;
 		for (int i = 0; i < _minionArray.GetLength(1); i++)
 		{
-			if (_minionArray[num, i] != null)
+			if (_minionArray[index, i] != null)
 			{
-				if (_minionArray[num, i]._instant.activeSelf)
+				if (_minionArray[index, i]._instant.activeSelf)
 				{
-					_minionArray[num, i]._script.Release();
+					_minionArray[index, i]._script.Release();
 				}
-				_minionArray[num, i]._instant.SetActive(value: false);
+				_minionArray[index, i]._instant.SetActive(value: false);
 			}
 		}
 		GameData.UnitSlot.Data unitSlotData = Singleton<DataManager>.Instance.GetUnitSlotData(slot);
@@ -1032,22 +1031,22 @@ public class ObjectManager : Singleton<ObjectManager>
 			return;
 		}
 		BigInteger level = Singleton<MinionManager>.Instance.GetLevel(slot);
-		if (!(level > 0))
+		if (level <= 0)
 		{
 			return;
 		}
 		GameData.UnitSlot.Data.Detail detail = unitSlotData.GetDetail(level);
 		if (detail != null)
 		{
-			_minionArray[num, detail._id - 1]._script.Initialize();
-			_minionArray[num, detail._id - 1]._instant.SetActive(value: true);
-			_activeMinionArray[num] = _minionArray[num, detail._id - 1]._script;
+			_minionArray[index, detail._id - 1]._script.Initialize();
+			_minionArray[index, detail._id - 1]._instant.SetActive(value: true);
+			_activeMinionArray[index] = _minionArray[index, detail._id - 1]._script;
 			if (reborn)
 			{
 				GameData.Effect.Data? effectData = Singleton<DataManager>.Instance.GetEffectData("unit_upgrade");
 				if (effectData.HasValue)
 				{
-					CreateGameEffect(effectData, _minionArray[num, detail._id - 1]._instant.transform.position, _minionArray[num, detail._id - 1]._instant.transform.rotation);
+					CreateGameEffect(effectData, _minionArray[index, detail._id - 1]._instant.transform.position, _minionArray[index, detail._id - 1]._instant.transform.rotation);
 				}
 			}
 		}
@@ -1083,15 +1082,15 @@ public class ObjectManager : Singleton<ObjectManager>
 		GameData.Effect.Data? effectData = Singleton<DataManager>.Instance.GetEffectData(name);
 		if (effectData.HasValue)
 		{
-			GameObject obj = new GameObject();
-			obj.name = "GameEffect";
-			obj.tag = "GameEffect";
-			obj.layer = LayerMask.NameToLayer("GameEffect");
-			obj.transform.SetParent(base.gameObject.transform);
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localRotation = Quaternion.identity;
-			obj.transform.localScale = Vector3.one;
-			GameEffect gameEffect = obj.AddComponent<GameEffect>();
+			GameObject effectObject = new GameObject();
+			effectObject.name = "GameEffect";
+			effectObject.tag = "GameEffect";
+			effectObject.layer = LayerMask.NameToLayer("GameEffect");
+			effectObject.transform.SetParent(base.gameObject.transform);
+			effectObject.transform.localPosition = Vector3.zero;
+			effectObject.transform.localRotation = Quaternion.identity;
+			effectObject.transform.localScale = Vector3.one;
+			GameEffect gameEffect = effectObject.AddComponent<GameEffect>();
 			gameEffect.gameObject.SetActive(value: true);
 			gameEffect.gameObject.transform.SetParent(base.transform);
 			gameEffect.gameObject.transform.position = position;
@@ -1253,12 +1252,12 @@ public class ObjectManager : Singleton<ObjectManager>
 		{
 			return new BigInteger(0L);
 		}
-		BigInteger bigInteger = 0;
+		BigInteger sum = 0;
 		for (int i = 0; i < _playerScript._buffList.Count; i++)
 		{
 			if (_playerScript._buffList[i] != null && _playerScript._buffList[i]._type == type)
 			{
-				bigInteger += _playerScript._buffList[i]._value;
+				sum += _playerScript._buffList[i]._value;
 			}
 		}
 		Minion minion = null;
@@ -1273,30 +1272,30 @@ public class ObjectManager : Singleton<ObjectManager>
 					{
 						if (minion._buffList[l] != null && minion._buffList[l]._type == type)
 						{
-							bigInteger += minion._buffList[l]._value;
+							sum += minion._buffList[l]._value;
 						}
 					}
 				}
 			}
 		}
-		return bigInteger;
+		return sum;
 	}
 
 	public BigInteger GetDPSSum()
 	{
-		BigInteger bigInteger = 0;
-		for (int i = 0; i < 6; i++)
+		BigInteger sum = 0;
+		for (int i = 0; i < Define.UNIT_SLOT_MAX; i++)
 		{
-			for (int j = 0; j < 10; j++)
+			for (int j = 0; j < Define.UNIT_LEVEL_MAX; j++)
 			{
 				if (_minionArray[i, j] != null && _minionArray[i, j]._instant.activeSelf)
 				{
 					Minion script = _minionArray[i, j]._script;
-					bigInteger += script.GetDPS();
+					sum += script.GetDPS();
 				}
 			}
 		}
-		return bigInteger;
+		return sum;
 	}
 
 	public ObjectBuff[] GetSlotBuffs()
@@ -1390,8 +1389,7 @@ public class ObjectManager : Singleton<ObjectManager>
 	protected GameObject FindChildObject(GameObject parent, string name)
 	{
 		Transform[] componentsInChildren = parent.GetComponentsInChildren<Transform>();
-		Transform[] array = componentsInChildren;
-		foreach (Transform transform in array)
+		foreach (Transform transform in componentsInChildren)
 		{
 			if (transform.name == name && transform.gameObject.GetInstanceID() != parent.GetInstanceID())
 			{
