@@ -75,20 +75,20 @@ public class DataManager : Singleton<DataManager>
 			document.LoadXml(textAsset.text);
 			
 			XmlNode rootNode = document.SelectSingleNode("effect_list");
-			XmlNode node = null;
+			XmlNode attributeName = null;
 			XmlNode attributePath = null;
 			XmlNode attributeCount = null;
 			XmlNode attributeType = null;
 			XmlNode attributeTarget = null;
 			XmlNode attributeTime = null;
-			XmlNode attribute = null;
+			XmlNode attributeLoop = null;
 			
 			foreach(XmlNode childNode in rootNode.ChildNodes)
 			{
 				if (childNode != null && childNode.Name.Equals("effect"))
 				{
-					node = childNode.Attributes.GetNamedItem("name");
-					if (node != null)
+					attributeName = childNode.Attributes.GetNamedItem("name");
+					if (attributeName != null)
 					{
 						attributePath = childNode.Attributes.GetNamedItem("path");
 						if (attributePath != null)
@@ -98,14 +98,14 @@ public class DataManager : Singleton<DataManager>
 							{
 								GameData.Effect.Data effect = new GameData.Effect.Data();
 								effect.Release();
-								effect._name = node.Value;
-								effect._prefab = Resources.Load(attributePath.Value+node.Value) as GameObject;
+								effect._name = attributeName.Value;
+								effect._prefab = Resources.Load(attributePath.Value+attributeName.Value) as GameObject;
 								effect._count = System.Convert.ToInt32(attributeCount.Value);
 
-								attribute = childNode.Attributes.GetNamedItem("loop");
-								if (attribute != null)
+								attributeLoop = childNode.Attributes.GetNamedItem("loop");
+								if (attributeLoop != null)
 								{
-									effect._loop = System.Convert.ToBoolean(attribute.Value);
+									effect._loop = System.Convert.ToBoolean(attributeLoop.Value);
 								}
 								
 								attributeType = childNode.Attributes.GetNamedItem("type");
@@ -127,7 +127,7 @@ public class DataManager : Singleton<DataManager>
 								}
 								if (effect._prefab == null)
 								{
-									throw new System.Exception("can not found prefab(at " + attributePath.Value+node.Value +")");
+									throw new System.Exception("can not found prefab(at " + attributePath.Value+attributeName.Value +")");
 								}
 								_effectList.Add(effect);
 							}
@@ -171,7 +171,6 @@ public class DataManager : Singleton<DataManager>
 
 			XmlNode rootNode = document.SelectSingleNode("weapon_list");
 			XmlNodeList nodeList = rootNode.ChildNodes;
-			string effectPath = Path.Combine ("Effect", "Prefabs");
 			GameData.Weapon.Data weapon;
 			XmlNode childNode = null;
 			for (int i = 0 ; i < nodeList.Count ; i++)
@@ -241,7 +240,6 @@ public class DataManager : Singleton<DataManager>
 			if (rootNode != null)
 			{
 				XmlNodeList nodeList = rootNode.ChildNodes;
-				string iconPath = Path.Combine("Icon", "Skill");
                 GameData.Skill.Data skill;
                 foreach (XmlNode childNode in nodeList)
 				{
@@ -330,8 +328,6 @@ public class DataManager : Singleton<DataManager>
 			
 			XmlNode rootNode = document.SelectSingleNode("parts_list");
 			XmlNodeList nodeList = rootNode.ChildNodes;
-			string iconPath = Path.Combine ("Icon", "Parts");
-			string gameObjectPath = Path.Combine (Path.Combine ("Objects", "Prefabs"), "Parts");
             GameData.Attribute.Data attribute;
             foreach (XmlNode childNode in nodeList)
 			{
@@ -360,7 +356,6 @@ public class DataManager : Singleton<DataManager>
 					if (parts._type == GameData.Parts.Type.Weapon)
 					{
 						//weapon part
-						string effectPath = Path.Combine(gameObjectPath, "Weapon");
 						GameObject gameObjectData = Resources.Load("Objects/Prefabs/Parts/Weapon/" +parts._name) as GameObject;
 						if (gameObjectData != null)
 							parts._gameObjectDic.Add(GameData.Parts.ObjectType.Null, gameObjectData);
@@ -372,7 +367,6 @@ public class DataManager : Singleton<DataManager>
 					} else if (parts._type == GameData.Parts.Type.Head)
 					{
 						//head part
-						string effectPath = Path.Combine(gameObjectPath, "Head");
 						GameObject gameObjectData = Resources.Load("Objects/Prefabs/Parts/Head/" +parts._name) as GameObject;
 						if (gameObjectData != null)
 							parts._gameObjectDic.Add(GameData.Parts.ObjectType.Null, gameObjectData);
@@ -384,7 +378,6 @@ public class DataManager : Singleton<DataManager>
 					} else if (parts._type == GameData.Parts.Type.Hand)
 					{
 						//hand part
-						string effectPath = Path.Combine(gameObjectPath, "Hand");
 						GameObject rightGameObjectData = Resources.Load("Objects/Prefabs/Parts/Hand/" +parts._name + "_r") as GameObject;
 						if (rightGameObjectData != null)
 							parts._gameObjectDic.Add(GameData.Parts.ObjectType.Right, rightGameObjectData);
@@ -767,13 +760,13 @@ public class DataManager : Singleton<DataManager>
 							detail._unitName = element.Attributes.GetNamedItem("name").Value;
 
 							XmlNodeList skillNodeList = element.ChildNodes;
-							foreach(XmlNode node2 in skillNodeList)
+							foreach(XmlNode skillNode in skillNodeList)
 							{
-								if (node2.Name.Equals("skill"))
+								if (skillNode.Name.Equals("skill"))
 								{
 									GameData.UnitSlot.Data.Detail.Skill skill = new GameData.UnitSlot.Data.Detail.Skill();
-									skill._level = System.Convert.ToInt32(node2.Attributes.GetNamedItem("level").Value);
-									skill._name = node2.Attributes.GetNamedItem("name").Value;
+									skill._level = System.Convert.ToInt32(skillNode.Attributes.GetNamedItem("level").Value);
+									skill._name = skillNode.Attributes.GetNamedItem("name").Value;
 									detail._skillList.Add(skill);
 								}
 							}
