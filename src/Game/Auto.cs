@@ -15,7 +15,7 @@ public class Auto : AttackableObject
 		_unitData = unitData;
 
 		GameObject prefab = Resources.Load("Effect/Prefabs/" + _unitData._name + "_effect") as GameObject;
-		_startEffect = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		_startEffect = UnityEngine.Object.Instantiate(prefab);
 
 		_startEffect.transform.SetParent(base.gameObject.transform);
 		_startEffect.transform.position = base.gameObject.transform.position;

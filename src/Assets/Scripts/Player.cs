@@ -94,7 +94,7 @@ public class Player : AttackableObject
         
         public void SetCurrentTime(BigInteger time)
         {
-            _startTicks -= (long)time * 10000000;
+            _startTicks -= (long)time * TimeSpan.TicksPerSecond;
         }
 
         public void ChangeState(State state)
@@ -248,9 +248,9 @@ public class Player : AttackableObject
                 case State.Delaying:
                     {
                         long endTicks = DateTime.UtcNow.Ticks;
-                        long ticksLong = endTicks - _startTicks;
-                        long _currentTicks = ticksLong / 10000000;
-                        _saveTime = Convert.ToInt64(_currentTicks);
+                        long elapsedTicks = endTicks - _startTicks;
+                        long elapsedSeconds = elapsedTicks / TimeSpan.TicksPerSecond;
+                        _saveTime = elapsedSeconds;
                         
                         if (_saveTime >= _coolTime)
                         {
@@ -296,10 +296,10 @@ public class Player : AttackableObject
             if (_currentState == State.Delaying)
             {
                 long endTicks = DateTime.UtcNow.Ticks;
-                long ticksLong = endTicks - _startTicks;
-                long _currentTicks = ticksLong / 10000;
-                _currentTicks -= (long)(_saveTime * 1000);
-                float time = Convert.ToSingle(_currentTicks) / 1000.0f;
+                long elapsedTicks = endTicks - _startTicks;
+                long elapsedMilliseconds = elapsedTicks / TimeSpan.TicksPerMillisecond;
+                elapsedMilliseconds -= (long)(_saveTime * 1000);
+                float time = Convert.ToSingle(elapsedMilliseconds) / 1000.0f;
                 return time;
             }
 
@@ -485,10 +485,10 @@ public class Player : AttackableObject
         HeroSkill.Data heroSkillData = null;
 
         // 액티브 스킬 설정
-        string[] _activeNameArray = Singleton<HeroManager>.Instance.GetSkill().GetActiveNameArray();
-        for (int i = 0; i < _activeNameArray.Length; i++)
+        string[] activeNameArray = Singleton<HeroManager>.Instance.GetSkill().GetActiveNameArray();
+        for (int i = 0; i < activeNameArray.Length; i++)
         {
-            skillName = _activeNameArray[i];
+            skillName = activeNameArray[i];
             level = Singleton<HeroManager>.Instance.GetSkill().GetLevel(skillName);
 
             if (level > 0)
@@ -510,10 +510,10 @@ public class Player : AttackableObject
         }
 
         // 패시브 스킬 설정
-        string[] _passiveNameArray = Singleton<HeroManager>.Instance.GetSkill().GetPassiveNameArray();
-        for (int i = 0; i < _passiveNameArray.Length; i++)
+        string[] passiveNameArray = Singleton<HeroManager>.Instance.GetSkill().GetPassiveNameArray();
+        for (int i = 0; i < passiveNameArray.Length; i++)
         {
-            skillName = _passiveNameArray[i];
+            skillName = passiveNameArray[i];
             level = Singleton<HeroManager>.Instance.GetSkill().GetLevel(skillName);
 
             if (level > 0)
@@ -532,7 +532,6 @@ public class Player : AttackableObject
     {
         string[] artifactArray = Singleton<HeroManager>.Instance.GetArtifact().GetMountNameArray();
         string artifactName = string.Empty;
-        Artifact.Data artifactData = null;
         for (int i = 0; i < artifactArray.Length; i++)
         {
             artifactName = artifactArray[i];
@@ -1078,14 +1077,14 @@ public class Player : AttackableObject
         {
             case State.Idle:
                 {
-                    int num = UnityEngine.Random.Range(1, 4);
-                    if (GetAnimationComponent().GetClip("idle0" + Convert.ToString(num) + "_" + _animationName) != null)
+                    int idleNumber = UnityEngine.Random.Range(1, 4);
+                    if (GetAnimationComponent().GetClip("idle0" + Convert.ToString(idleNumber) + "_" + _animationName) != null)
                     {
-                        GetAnimationComponent().Play("idle0" + Convert.ToString(num) + "_" + _animationName);
+                        GetAnimationComponent().Play("idle0" + Convert.ToString(idleNumber) + "_" + _animationName);
                     }
                     else if (GameManager.DEBUG)
                     {
-                        Debug.Log("animation clip null exception : " + "idle0" + Convert.ToString(num) + "_" + _animationName);
+                        Debug.Log("animation clip null exception : " + "idle0" + Convert.ToString(idleNumber) + "_" + _animationName);
                     }
                 }
                 break;
@@ -1103,13 +1102,13 @@ public class Player : AttackableObject
                 break;
             case State.AttackIdle:
                 {
-                    int num = UnityEngine.Random.Range(0, 3);    // 0 ~ 2
+                    int alphabetIndex = UnityEngine.Random.Range(0, 3);    // 0 ~ 2
                     string alphabet = "a";
-                    if (num == 1)
+                    if (alphabetIndex == 1)
                     {
                         alphabet = "b";
                     }
-                    else if (num == 2)
+                    else if (alphabetIndex == 2)
                     {
                         alphabet = "c";
                     }
@@ -1312,7 +1311,7 @@ public class Player : AttackableObject
             if (partsData._type == Parts.Type.Hand)
             {
                 GameObject bone = FindChildObject(this.gameObject, "soc_hand_l");
-                GameObject prefabObject = (GameObject)GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Left]);
+                GameObject prefabObject = GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Left]);
                 prefabObject.layer = bone.layer;
                 ChangeLayerRecursively(prefabObject.transform);
                 prefabObject.transform.SetParent(bone.transform, false);
@@ -1321,7 +1320,7 @@ public class Player : AttackableObject
                 }
 
                 bone = FindChildObject(this.gameObject, "soc_hand_r");
-                GameObject rightPrefabObject = (GameObject)GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Right]);
+                GameObject rightPrefabObject = GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Right]);
                 rightPrefabObject.layer = bone.layer;
                 ChangeLayerRecursively(rightPrefabObject.transform);
                 rightPrefabObject.transform.SetParent(bone.transform, false);
@@ -1348,7 +1347,7 @@ public class Player : AttackableObject
             else if (partsData._type == Parts.Type.Head)
             {
                 GameObject bone = FindChildObject(this.gameObject, "soc_head");
-                GameObject prefabObject = (GameObject)GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Null]);
+                GameObject prefabObject = GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Null]);
                 prefabObject.layer = bone.layer;
                 ChangeLayerRecursively(prefabObject.transform);
                 prefabObject.transform.SetParent(bone.transform, false);
@@ -1374,7 +1373,7 @@ public class Player : AttackableObject
             else if (partsData._type == Parts.Type.Weapon)
             {
                 GameObject bone = FindChildObject(this.gameObject, "soc_weapon");
-                GameObject prefabObject = (GameObject)GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Null]);
+                GameObject prefabObject = GameObject.Instantiate(partsData._gameObjectDic[Parts.ObjectType.Null]);
                 prefabObject.layer = bone.layer;
                 ChangeLayerRecursively(prefabObject.transform);
                 prefabObject.transform.SetParent(bone.transform, false);

@@ -20,7 +20,7 @@ public class HeroManager : Singleton<HeroManager>
     private const int _increaseCostB = 1000;
     private const int _devideCost = 1000;
 
-    private BigInteger _level = 1;
+    private BigInteger _level = _defaultLevel;
     private BigInteger _power = _defaultPower;
     private BigInteger _cost = _defaultCost;
     private BigInteger _easyCost = 0;
@@ -41,7 +41,7 @@ public class HeroManager : Singleton<HeroManager>
 
     public void Initialize()
     {
-        _level = 1;
+        _level = _defaultLevel;
         _power = _defaultPower;
         _cost = _defaultCost;
         ResetEasyCost();
@@ -580,7 +580,7 @@ public class HeroManager : Singleton<HeroManager>
             private const int _devideCost = 1000;
 
             private GameData.HeroSkill.Data _data;
-            private BigInteger _level = 0;
+            private BigInteger _level = _defaultLevel;
             private BigInteger _cost = 0;
             BigInteger _openLevel = 0;
             private BigInteger _defaultIncraseCost = 0;
@@ -594,7 +594,7 @@ public class HeroManager : Singleton<HeroManager>
             }
             public void Initialize(GameData.HeroSkill.Data data)
             {
-                _level = 0;
+                _level = _defaultLevel;
                 _cost = _defaultCost;
                 _defaultIncraseCost = GetDefaultIncraseCost();
 
@@ -656,10 +656,6 @@ public class HeroManager : Singleton<HeroManager>
                                 else if(activeSkill.GetCurrentState()
                                     == Player.MountActiveSkill.State.Running)
                                 {
-
-                                    BigInteger coolTime
-                                        = activeSkill.GetCoolTime();
-
                                     parentElement.SetAttribute("cool_time"
                                         , 0.ToString());
                                 }
@@ -767,7 +763,7 @@ public class HeroManager : Singleton<HeroManager>
             { LevelUp(_increaseLevel); }
             public void Reborn()
             {
-                _level = 0;
+                _level = _defaultLevel;
                 _cost = _defaultCost;
             }
 
@@ -786,11 +782,11 @@ public class HeroManager : Singleton<HeroManager>
                 for(int i = 0; i < _openLevel; ++i)
                 {
                     cost *= _defaultCost;
-                    devideCost *= 1000;
+                    devideCost *= _devideCost;
                 }
 
                 cost *= _increaseCostA;
-                devideCost *= 1000;
+                devideCost *= _devideCost;
 
                 cost /= devideCost;
                 return cost;
@@ -843,7 +839,7 @@ public class HeroManager : Singleton<HeroManager>
 
             public void Initialize(GameData.HeroSkill.Data data)
             {
-                _level = 0;
+                _level = _defaultLevel;
                 _cost = _defaultCost;
                 _data = data;
             }
@@ -1065,8 +1061,6 @@ public class HeroManager : Singleton<HeroManager>
         }
         private void CheckWearable(GameData.Parts.Type type)
         {
-            GameData.Parts.Data data = new GameData.Parts.Data();
-
             BigInteger maxHeroLevel = Singleton<HeroManager>.Instance.GetMaxLevel();
             BigInteger heroRebornCount = Singleton<HeroManager>.Instance.GetRebornCount();
 
@@ -1081,7 +1075,6 @@ public class HeroManager : Singleton<HeroManager>
             GameData.Parts.Data item = null;
             GameData.Parts.Data mountParts = null;
 
-            string headName = string.Empty;
             for (int i = 0; i < partsArray.Length; ++i)
             {
                 item = partsArray[i];
@@ -1297,7 +1290,7 @@ public class HeroManager : Singleton<HeroManager>
 
         private BigInteger GetBuyPrice(int count)
         {
-            BigInteger buyPrice = 1;
+            BigInteger buyPrice = _defaultBuyPrice;
 
             for (int i = 2; i <= count; ++i)
             {
@@ -1354,7 +1347,7 @@ public class HeroManager : Singleton<HeroManager>
             private const int _increaseLevel = 1;
 
             private string _name = string.Empty;
-            private BigInteger _level = 1;
+            private BigInteger _level = _defaultLevel;
 
             public Mount()
             {
@@ -1364,7 +1357,7 @@ public class HeroManager : Singleton<HeroManager>
             public void Initialize(string name)
             {
                 _name = name;
-                _level = 1;
+                _level = _defaultLevel;
             }
             public void Load(XmlNode parentNode)
             {
@@ -1423,8 +1416,6 @@ public class HeroManager : Singleton<HeroManager>
             {
                 BigInteger level = _level;
                 _level = NextLevel(level);
-
-                level = _level;
             }
 
             private BigInteger NextLevel(BigInteger level)
