@@ -147,7 +147,7 @@ public class GameManager : Singleton<GameManager>
         ResetScreen();
 
         Application.targetFrameRate = 60;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         FacebookAppEvent();
 

@@ -9,8 +9,8 @@ public class Minion : AttackableObject {
 
     public void SetSlot(int slot) {
         _slot = slot;
-        _buffTag = "slot_" + System.Convert.ToInt32(_slot);
-        _attackDelay = 0.6f + (slot + 1) * 0.3f;;
+        _buffTag = "slot_" + _slot;
+        _attackDelay = 0.6f + (slot + 1) * 0.3f;
     }
 
     private GameData.UnitSlot.Data.Detail _detail;

@@ -194,7 +194,7 @@ public class AttackableObject : BaseObject
 			{
 				if(objectBuff._type == GameData.Attribute.Type.Berserker)
 				{
-					GameEffect gameEffect = (GameEffect)Singleton<ObjectManager>.Instance.CreateGameEffect("berserker", this.transform.position, this.transform.rotation);
+					GameEffect gameEffect = Singleton<ObjectManager>.Instance.CreateGameEffect("berserker", this.transform.position, this.transform.rotation);
 					if(gameEffect != null)
 					{
 						objectBuff._effect.Add(gameEffect);
@@ -202,7 +202,7 @@ public class AttackableObject : BaseObject
 				}
 				else if(objectBuff._type == GameData.Attribute.Type.Boost)
 				{
-					GameEffect gameEffect = (GameEffect)Singleton<ObjectManager>.Instance.CreateGameEffect("boost", this.transform.position, this.transform.rotation);
+					GameEffect gameEffect = Singleton<ObjectManager>.Instance.CreateGameEffect("boost", this.transform.position, this.transform.rotation);
 					if(gameEffect != null)
 					{
 						objectBuff._effect.Add(gameEffect);
@@ -210,7 +210,7 @@ public class AttackableObject : BaseObject
 				}
 				else if(objectBuff._type == GameData.Attribute.Type.ReinforceAuraEffect)
 				{
-					GameEffect gameEffect = (GameEffect)Singleton<ObjectManager>.Instance.CreateGameEffect("reinforceaura", GetInfoTransform());
+					GameEffect gameEffect = Singleton<ObjectManager>.Instance.CreateGameEffect("reinforceaura", GetInfoTransform());
 					if(gameEffect != null)
 					{
 						objectBuff._effect.Add(gameEffect);

@@ -76,7 +76,7 @@ public class Preview : AttackableObject {
             UnmountParts(data._type);
             if (data._type == Parts.Type.Hand) {
 				var targetL = FindChildObject(gameObject, "soc_hand_l");
-				var weaponObjectL = Instantiate(data._gameObjectDic[Parts.ObjectType.Left]) as GameObject;
+				var weaponObjectL = Instantiate(data._gameObjectDic[Parts.ObjectType.Left]);
 				weaponObjectL.layer = targetL.layer;
 				ChangeLayerRecursively(weaponObjectL.transform);
                 weaponObjectL.transform.SetParent(targetL.transform, false);
@@ -84,7 +84,7 @@ public class Preview : AttackableObject {
                     weaponObjectL.AddComponent<SingleAni>();
                 }
                 var targetR = FindChildObject(gameObject, "soc_hand_r");
-                var weaponObjectR = Instantiate(data._gameObjectDic[Parts.ObjectType.Right]) as GameObject;
+                var weaponObjectR = Instantiate(data._gameObjectDic[Parts.ObjectType.Right]);
 				weaponObjectR.layer = targetR.layer;
 				ChangeLayerRecursively(weaponObjectR.transform);
                 weaponObjectR.transform.SetParent(targetR.transform, false);
@@ -104,7 +104,7 @@ public class Preview : AttackableObject {
 			}
             else if(data._type == Parts.Type.Head) {
                 var target = FindChildObject(gameObject, "soc_head");
-                var weaponObject = Instantiate(data._gameObjectDic[Parts.ObjectType.Null]) as GameObject;
+                var weaponObject = Instantiate(data._gameObjectDic[Parts.ObjectType.Null]);
                 weaponObject.layer = target.layer;
                 ChangeLayerRecursively(weaponObject.transform);
                 weaponObject.transform.SetParent(target.transform, false);
@@ -123,7 +123,7 @@ public class Preview : AttackableObject {
             }
             else if (data._type == Parts.Type.Weapon) {
 				var target = FindChildObject(gameObject, "soc_weapon");
-				var weaponObject = Instantiate(data._gameObjectDic[Parts.ObjectType.Null]) as GameObject;
+				var weaponObject = Instantiate(data._gameObjectDic[Parts.ObjectType.Null]);
 				weaponObject.layer = target.layer;
 				ChangeLayerRecursively(weaponObject.transform);
                 weaponObject.transform.SetParent(target.transform, false);

@@ -92,9 +92,9 @@ public class ADPopupUI : MonoBehaviour
                 _conceptText.text = _data._text;
             }
             
-            _adReward = Singleton<StageManager>.Instance.GetCurrentBossGold() * (BigInteger)_data._acceptGold;
-            _noneADReward = Singleton<StageManager>.Instance.GetCurrentBossGold() * (BigInteger)_data._denyGold;
-            _adBonus = (BigInteger)_data._acceptIap;
+            _adReward = Singleton<StageManager>.Instance.GetCurrentBossGold() * _data._acceptGold;
+            _noneADReward = Singleton<StageManager>.Instance.GetCurrentBossGold() * _data._denyGold;
+            _adBonus = _data._acceptIap;
 
             if(_adRewardText != null)
             {

@@ -31,7 +31,6 @@ public class PartsItemUI : MonoBehaviour {
 
     public void Reset()
 	{
-		string name = _data._name;
 		_nameLabel.text = _data._viewName;
 		_iconImage.overrideSprite = _data._icon;
 
@@ -132,7 +131,6 @@ public class PartsItemUI : MonoBehaviour {
 	{
 		if (_state == State.Lock)
 		{
-			string name = _data._name;
 			if (Singleton<HeroManager>.Instance.GetParts().CheckUnmounted(_data._type, _data._name) == true)
 			{
 				if (Singleton<HeroManager>.Instance.GetParts().CheckMounted(_data._type, _data._name) == true)

@@ -219,7 +219,7 @@ public class SoundManager : Singleton<SoundManager>
             }
             if (GameManager.DEBUG)
             {
-                Debug.Log("Sound pool count " + Convert.ToInt32(count));
+                Debug.Log("Sound pool count " + count);
             }
         }
     }

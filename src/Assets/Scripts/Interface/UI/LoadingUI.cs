@@ -48,7 +48,7 @@ public class LoadingUI : Singleton<LoadingUI>
         rect.sizeDelta = new Vector2(Screen.width, Screen.height);
         rect.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
 
-        CanvasRenderer renderer = _topObject.AddComponent<CanvasRenderer>();
+        _topObject.AddComponent<CanvasRenderer>();
 
         Image image = _topObject.AddComponent<Image>();
         image.color = new Color(0.0f, 0.0f, 0.0f, 0.8f);
@@ -58,7 +58,7 @@ public class LoadingUI : Singleton<LoadingUI>
         if (spinner != null)
         {
             // 인스턴스
-            GameObject spinnerObject = Instantiate(spinner) as GameObject;
+            GameObject spinnerObject = Instantiate(spinner);
 
             // 레이어 설정
             spinnerObject.layer = LayerMask.NameToLayer("EventCanvas");

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System;
 using System.Collections.Generic;
 using GameData;
 using System.Text;
@@ -28,7 +27,7 @@ public class BossAdUI : MonoBehaviour
             int time = StageManager.Instance.GetAdIncreaseBossTime() / 1000;
             _stringBuilder.Remove(0, _stringBuilder.Length);
             _stringBuilder.Append("+");
-            _stringBuilder.Append(Convert.ToInt32(time));
+            _stringBuilder.Append(time);
             _adValueText.text = _stringBuilder.ToString();
         }
 

@@ -26,7 +26,7 @@ public class DamageValueUI : MonoBehaviour
         {
             if (_prefab != null)
             {
-                go = (GameObject)Instantiate(_prefab);
+                go = Instantiate(_prefab);
                 if (go != null)
                 {
                     go.transform.SetParent(gameObject.transform);
@@ -40,7 +40,7 @@ public class DamageValueUI : MonoBehaviour
             }
             if (_criticalPrefab != null)
             {
-                go = (GameObject)Instantiate(_criticalPrefab);
+                go = Instantiate(_criticalPrefab);
                 if (go != null)
                 {
                     go.transform.SetParent(gameObject.transform);
