@@ -28,16 +28,16 @@ public class Boss : BaseObject
 
     private void Start()
     {
-        var damageTransform = FindChildObject(gameObject, _damageTransformName);
-        if (damageTransform != null)
+        var damageObject = FindChildObject(gameObject, _damageTransformName);
+        if (damageObject != null)
         {
-            _damageTransform = damageTransform.transform;
+            _damageTransform = damageObject.transform;
         }
 
-        var infoTransform = FindChildObject(gameObject, _infoTransformName);
-        if (infoTransform != null)
+        var infoObject = FindChildObject(gameObject, _infoTransformName);
+        if (infoObject != null)
         {
-            _infoTransform = infoTransform.transform;
+            _infoTransform = infoObject.transform;
         }
     }
 
@@ -112,11 +112,11 @@ public class Boss : BaseObject
         else if (state == State.Die)
         {
             var goldValue = StageManager.Instance.GetCurrentGold();
-            var goldValue2 = goldValue;
+            var rewardGold = goldValue;
             var buff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.REWARD_GOLD);
             if (buff>0)
             {
-                goldValue2 += goldValue * buff / 100;
+                rewardGold += goldValue * buff / 100;
             }
 
             if (StageManager.Instance.GetCurrentMode() == StageManager.Mode.Boss)
@@ -124,7 +124,7 @@ public class Boss : BaseObject
                 buff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.BOSS_GOLD);
                 if (buff > 0)
                 {
-                    goldValue2 += goldValue * buff / 100;
+                    rewardGold += goldValue * buff / 100;
                 }
 
                 var iapBuff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.BOSS_LEAF);
@@ -145,7 +145,7 @@ public class Boss : BaseObject
                     AfforestManager.Instance.AddPoint(GameData.Afforest.Type.BossKill);
                 }
 
-                ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, goldValue2);
+                ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, rewardGold);
             }
             else if (StageManager.Instance.GetCurrentMode() == StageManager.Mode.Special)
             {
@@ -154,7 +154,7 @@ public class Boss : BaseObject
                 buff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.TREASURE_GOLD);
                 if (buff > 0)
                 {
-                    goldValue2 += goldValue * buff / 100;
+                    rewardGold += goldValue * buff / 100;
                 }
 
                 var iapValue = StageManager.Instance.GetCurrentIap();
@@ -164,12 +164,12 @@ public class Boss : BaseObject
                 }
                 else
                 {
-                    ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, goldValue2);
+                    ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, rewardGold);
                 }
             }
             else
             {
-                ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, goldValue2);
+                ObjectManager.Instance.CreateCoin(GameData.Money.Type.Gold, rewardGold);
             }
 
             var adbuff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.ClearADUP);
@@ -226,15 +226,15 @@ public class Boss : BaseObject
         currentTime -= _startTime;
         var remainTimeValue = _bossTime - currentTime;
         var second = remainTimeValue / 1000;
-        var ms = remainTimeValue / 100 - (second * 10);
+        var tenths = remainTimeValue / 100 - (second * 10);
 
-        var secondString = Convert.ToString(ms);
-        var leftString = Convert.ToString(second);
+        var tenthsString = Convert.ToString(tenths);
+        var secondString = Convert.ToString(second);
 
         _stringBuilder.Remove(0, _stringBuilder.Length);
-        _stringBuilder.Append(leftString);
-        _stringBuilder.Append(".");
         _stringBuilder.Append(secondString);
+        _stringBuilder.Append(".");
+        _stringBuilder.Append(tenthsString);
         return _stringBuilder.ToString();
     }
 

@@ -77,8 +77,8 @@ public class PartsUI : MonoBehaviour
             _currentPosition = Input.mousePosition;            
         }
 
-		float sign = _startPosition.x - _currentPosition.x;
-        float angle = -1.0f * (sign);
+		float deltaX = _startPosition.x - _currentPosition.x;
+        float angle = -1.0f * (deltaX);
 		_camera.transform.RotateAround (_viewCenterTransform.position, Vector3.up, angle);
         _startPosition = _currentPosition;
     }
@@ -96,14 +96,14 @@ public class PartsUI : MonoBehaviour
                 
                 if ( data != null )
                 {
-                    GameObject instObject = Instantiate(_prefab) as GameObject;            
+                    GameObject instObject = Instantiate(_prefab);            
                     instObject.transform.SetParent(_weaponContent.transform);
                     instObject.transform.localScale = _weaponContent.transform.localScale;
                     instObject.layer = _weaponContent.layer;
                     ChangeLayerRecursively(instObject.transform);
-                    PartsItemUI list = instObject.GetComponent<PartsItemUI>();            
-                    list.Initialize(data);        
-                    _weaponList.Add(list);
+                    PartsItemUI itemUI = instObject.GetComponent<PartsItemUI>();            
+                    itemUI.Initialize(data);        
+                    _weaponList.Add(itemUI);
                 }
             }
         }
@@ -116,14 +116,14 @@ public class PartsUI : MonoBehaviour
                 GameData.Parts.Data data = _headArray[i];
                 if ( data != null )
                 {
-                    GameObject instObject = Instantiate(_prefab) as GameObject;            
+                    GameObject instObject = Instantiate(_prefab);            
                     instObject.transform.SetParent(_headContent.transform);                    
                     instObject.transform.localScale = _headContent.transform.localScale;
                     instObject.layer = _headContent.layer;
                     ChangeLayerRecursively(instObject.transform);
-                    PartsItemUI list = instObject.GetComponent<PartsItemUI>();            
-                    list.Initialize(data);    
-                    _headList.Add(list);
+                    PartsItemUI itemUI = instObject.GetComponent<PartsItemUI>();            
+                    itemUI.Initialize(data);    
+                    _headList.Add(itemUI);
                 }
             }
         }
@@ -136,14 +136,14 @@ public class PartsUI : MonoBehaviour
                 GameData.Parts.Data data = _handArray[i];
                 if ( data != null )
                 {
-                    GameObject instObject = Instantiate(_prefab) as GameObject;            
+                    GameObject instObject = Instantiate(_prefab);            
                     instObject.transform.SetParent(_handContent.transform);
                     instObject.transform.localScale = _handContent.transform.localScale;
                     instObject.layer = _handContent.layer;
                     ChangeLayerRecursively(instObject.transform);
-                    PartsItemUI list = instObject.GetComponent<PartsItemUI>();            
-                    list.Initialize(data);   
-                    _handList.Add(list);
+                    PartsItemUI itemUI = instObject.GetComponent<PartsItemUI>();            
+                    itemUI.Initialize(data);   
+                    _handList.Add(itemUI);
                 }
             }
         }         
@@ -156,14 +156,14 @@ public class PartsUI : MonoBehaviour
                 GameData.Parts.Data data = _amuletArray[i];
                 if ( data != null )
                 {
-                    GameObject instObject = Instantiate(_prefab) as GameObject;            
+                    GameObject instObject = Instantiate(_prefab);            
                     instObject.transform.SetParent(_amuletContent.transform);
                     instObject.transform.localScale = _amuletContent.transform.localScale;
                     instObject.layer = _amuletContent.layer;
                     ChangeLayerRecursively(instObject.transform);
-                    PartsItemUI list = instObject.GetComponent<PartsItemUI>();            
-                    list.Initialize(data);   
-                    _amuletList.Add(list);
+                    PartsItemUI itemUI = instObject.GetComponent<PartsItemUI>();            
+                    itemUI.Initialize(data);   
+                    _amuletList.Add(itemUI);
                 }
             }
         }

@@ -28,13 +28,13 @@ public class ShopUI : MonoBehaviour
             data = array[i];
             if ( data != null )
             {
-                GameObject instObject = Instantiate(_prefab) as GameObject;            
+                GameObject instObject = Instantiate(_prefab);            
                 instObject.transform.SetParent(_content.transform);
                 instObject.transform.localScale = _content.transform.localScale;
                 instObject.layer = _content.layer;
                 ChangeLayerRecursively(instObject.transform);
-                ShopItemUI list = instObject.GetComponent<ShopItemUI>();            
-                list.Initialize(data);       
+                ShopItemUI itemUI = instObject.GetComponent<ShopItemUI>();            
+                itemUI.Initialize(data);       
                 _instantList.Add(instObject);
             }
         }

@@ -52,9 +52,9 @@ public class ArtifactItemUI : MonoBehaviour
         _nameText.text = _data._viewName;
         _infoText.text = GetInfoString(_data, level);
         _costText.text = _cost.ToUnitString();
-        _fullUpgrade = ( level == 10 );
+        _fullUpgrade = ( level == Define.ARTIFACT_UPGRADE_MAX );
 
-        if( level == 10 )
+        if( level == Define.ARTIFACT_UPGRADE_MAX )
         {
             _upgradeButton.gameObject.SetActive(false);
         }
@@ -72,13 +72,13 @@ public class ArtifactItemUI : MonoBehaviour
             {
                 if( _nextText.text != null )
                 {
-                    if( level < 10 )
+                    if( level < Define.ARTIFACT_UPGRADE_MAX )
                     {
-                        BigInteger nextText = attributeData.Value.GetValue(level + 1);
+                        BigInteger nextValue = attributeData.Value.GetValue(level + 1);
 
                         _stringBuilder.Remove(0, _stringBuilder.Length);
                         _stringBuilder.Append("+");
-                        _stringBuilder.Append(nextText.ToString());
+                        _stringBuilder.Append(nextValue.ToString());
                         _stringBuilder.Append("%");
 
                         _nextText.text = _stringBuilder.ToString();
@@ -90,8 +90,8 @@ public class ArtifactItemUI : MonoBehaviour
                     }
                 }
 
-                BigInteger infoText = attributeData.Value.GetValue(level);
-                text = text.Replace("[v]", infoText.ToString());
+                BigInteger infoValue = attributeData.Value.GetValue(level);
+                text = text.Replace("[v]", infoValue.ToString());
 
                 break;
             }
@@ -168,10 +168,10 @@ public class ArtifactItemUI : MonoBehaviour
     {
         if( _sellPopupUI != null )
         {
-            ArtifactSellUI temp = _sellPopupUI.GetComponent<ArtifactSellUI>();
-            if( temp != null )
+            ArtifactSellUI sellUI = _sellPopupUI.GetComponent<ArtifactSellUI>();
+            if( sellUI != null )
             {
-                temp.Initialize(this);
+                sellUI.Initialize(this);
                 _sellPopupUI.SetActive(true);
             }
         }

@@ -75,9 +75,9 @@ public class ShopItemUI : MonoBehaviour
         {
             _sellGold = StageManager.Instance.GetCurrentBossGold();
 
-            string kinds = StringManager.Instance.GetString("shop_info_" + Convert.ToString(_data._index));
-            kinds = kinds.Replace("[v]", (_sellGold * _increaseGold).ToUnitString());
-            _infoText.text = kinds;
+            string infoString = StringManager.Instance.GetString("shop_info_" + Convert.ToString(_data._index));
+            infoString = infoString.Replace("[v]", (_sellGold * _increaseGold).ToUnitString());
+            _infoText.text = infoString;
         }
         else
             _infoText.text = StringManager.Instance.GetString("shop_info_" + Convert.ToString(_data._index));
@@ -191,9 +191,9 @@ public class ShopItemUI : MonoBehaviour
         {
             _sellGold = StageManager.Instance.GetCurrentBossGold();
 
-            string kinds = StringManager.Instance.GetString("shop_info_" + Convert.ToString(_data._index));
-            kinds = kinds.Replace("[v]", (_sellGold * _increaseGold).ToUnitString());
-            _infoText.text = kinds;
+            string infoString = StringManager.Instance.GetString("shop_info_" + Convert.ToString(_data._index));
+            infoString = infoString.Replace("[v]", (_sellGold * _increaseGold).ToUnitString());
+            _infoText.text = infoString;
         }
 
         if (_data._type == GameData.Shop.Type.AD)

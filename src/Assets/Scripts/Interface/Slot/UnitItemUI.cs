@@ -129,7 +129,7 @@ public class UnitItemUI : MonoBehaviour
             if (level > 0)
             {
                 // 이후
-                if (level == 1000)
+                if (level == Define.UNIT_UPGRADE_MAX)
                 {
                     dps = MinionManager.Instance.GetDPS(slot);
 
@@ -417,7 +417,7 @@ public class UnitItemUI : MonoBehaviour
         // 레벨이 1000레벨이면 환생
         int slot = _data._id;
         var level = MinionManager.Instance.GetLevel(slot);
-        if (level == 1000)
+        if (level == Define.UNIT_UPGRADE_MAX)
         {
             // 환생팝업에서 일괄 환생
             if (_rebornUI != null)

@@ -51,15 +51,15 @@ public class ExitUI : Singleton<ExitUI>
         canvasRectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
         canvasRectTransform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f);
 
-        var renderer = _topObject.AddComponent<CanvasRenderer>();
+        _topObject.AddComponent<CanvasRenderer>();
 
         var image = _topObject.AddComponent<Image>();
         image.color = new Color(0f, 0f, 0f, 0.8f);
 
-        GameObject gameObject = Resources.Load("Interface/Prefabs/Exit") as GameObject;
-        if (gameObject != null)
+        GameObject prefab = Resources.Load("Interface/Prefabs/Exit") as GameObject;
+        if (prefab != null)
         {
-            GameObject go = Instantiate(gameObject);
+            GameObject go = Instantiate(prefab);
             go.layer = LayerMask.NameToLayer("EventCanvas");
             ChangeLayerRecursively(go.transform);
             go.transform.SetParent(_topObject.transform);
@@ -89,11 +89,11 @@ public class ExitUI : Singleton<ExitUI>
             var exitChild = FindChildObject(go, "Exit Button");
             if (exitChild != null)
             {
-                var text = exitChild.GetComponent<Button>();
-                if (text != null)
+                var button = exitChild.GetComponent<Button>();
+                if (button != null)
                 {
-                    text.onClick.RemoveAllListeners();
-                    text.onClick.AddListener(Exit);
+                    button.onClick.RemoveAllListeners();
+                    button.onClick.AddListener(Exit);
                 }
             }
 
@@ -110,11 +110,11 @@ public class ExitUI : Singleton<ExitUI>
             var cancelChild = FindChildObject(go, "Exit Cancel Button");
             if (cancelChild != null)
             {
-                var text = cancelChild.GetComponent<Button>();
-                if (text != null)
+                var button = cancelChild.GetComponent<Button>();
+                if (button != null)
                 {
-                    text.onClick.RemoveAllListeners();
-                    text.onClick.AddListener(Cancel);
+                    button.onClick.RemoveAllListeners();
+                    button.onClick.AddListener(Cancel);
                 }
             }
         }
