@@ -48,19 +48,19 @@ public class MinionManager : Singleton<MinionManager> {
 	private const int _defaultRebornMinionPoint = 100; // 転生時の加算するポイント
 
     //! レベル
-	private BigInteger[] _levelArray    = new BigInteger[6];      // Has the levels of minions
+	private BigInteger[] _levelArray    = new BigInteger[Define.UNIT_SLOT_MAX];      // Has the levels of minions
 
     //! DPS
-	private BigInteger[] _dpsArray      = new BigInteger[6];      // Has the DPS values of minions
+	private BigInteger[] _dpsArray      = new BigInteger[Define.UNIT_SLOT_MAX];      // Has the DPS values of minions
 
     //! コイン
-	private BigInteger[] _costArray     = new BigInteger[6];      // Has the cost values of minions
+	private BigInteger[] _costArray     = new BigInteger[Define.UNIT_SLOT_MAX];      // Has the cost values of minions
 
     //! 生まれ変わり回数
-	private BigInteger[] _rebornArray   = new BigInteger[6];      // Has the reborn values of minions
+	private BigInteger[] _rebornArray   = new BigInteger[Define.UNIT_SLOT_MAX];      // Has the reborn values of minions
 
     //! EASYレベルのコイン
-	private BigInteger[] _easyCostArray = new BigInteger[6];      // Has the EASY cost values
+	private BigInteger[] _easyCostArray = new BigInteger[Define.UNIT_SLOT_MAX];      // Has the EASY cost values
 
     //! 仲間の最大レベル
 	private BigInteger  _maxLevel    = new BigInteger(0);                               // The maximum level of minion
@@ -95,12 +95,12 @@ public class MinionManager : Singleton<MinionManager> {
 		BigInteger average  = new BigInteger(0);
 
         // Average level of all minions to get the point
-		for(int i = 0; i < 6; i++) {
+		for(int i = 0; i < Define.UNIT_SLOT_MAX; i++) {
 			if(_levelArray[i] != null) {
 				average += _levelArray[i];
 			}
 		}
-		average /= 6;
+		average /= Define.UNIT_SLOT_MAX;
 		point = average / _defaultRebornMinionPoint;
 
 		return point;
@@ -110,7 +110,7 @@ public class MinionManager : Singleton<MinionManager> {
     //! @return void
 	public void Initialize() {
         // Initialize minions with default level, DPS, cost, reborn
-		for(int i = 0; i < 6; i++) {
+		for(int i = 0; i < Define.UNIT_SLOT_MAX; i++) {
 			_levelArray[i]      = _defaultLevel;
 			_dpsArray[i]        = _defaultDPS;
 			_costArray[i]       = _defaultCost;
@@ -148,7 +148,7 @@ public class MinionManager : Singleton<MinionManager> {
 					XmlNode attribId = slotNode.Attributes.GetNamedItem("id");
 					if(attribId != null) {
 						int id = Convert.ToInt32(attribId.Value);
-						if( (id >=0) && (id < 6)) {
+						if( (id >=0) && (id < Define.UNIT_SLOT_MAX)) {
 
 							XmlNode attribLevel = slotNode.Attributes.GetNamedItem("level");
 							if(attribLevel != null) {
@@ -189,7 +189,7 @@ public class MinionManager : Singleton<MinionManager> {
 		parentElement.AppendChild(minionSlotElement);
 
         // Save minion data at each slot
-		for(int i = 0; i < 6; i++) {
+		for(int i = 0; i < Define.UNIT_SLOT_MAX; i++) {
 			XmlElement slotElement = xmlDocument.CreateElement("slot");
 			slotElement.SetAttribute("id", Convert.ToString(i));
 			slotElement.SetAttribute("level", _levelArray[i].ToString());
@@ -369,8 +369,8 @@ public class MinionManager : Singleton<MinionManager> {
 		int index = SlotToIndex(slot);
 		BigInteger level = _levelArray[index] + _increaseEasyLevel;
 
-		if(level > 1000) {
-			level = 1000 - _levelArray[index];
+		if(level > Define.UNIT_UPGRADE_MAX) {
+			level = Define.UNIT_UPGRADE_MAX - _levelArray[index];
 		} else {
 			level = _increaseEasyLevel;
 		}
