@@ -23,9 +23,9 @@ public class Minion : AttackableObject {
         ResetDefaultUnitValue();
 
         System.Numerics.BigInteger attack = 0;
-        foreach(var i in _buffList){
-            if (i._type == GameData.Attribute.Type.ADUP){
-                attack += (_power*i._value/100);
+        foreach(var buff in _buffList){
+            if (buff._type == GameData.Attribute.Type.ADUP){
+                attack += (_power*buff._value/100);
             }
         }
 

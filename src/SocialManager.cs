@@ -291,11 +291,11 @@ public class SocialManager : Singleton<SocialManager>
         {	// Increase Achievement
             if (GameManager.DEBUG)
                 Debug.Log("Google Play Increase Achievement : " + achievementId + "(" + Convert.ToString(value) + ")");
-            GPAchievement p = GooglePlayManager.Instance.GetAchievement(achievementId);
-            if (p != null)
+            GPAchievement achievement = GooglePlayManager.Instance.GetAchievement(achievementId);
+            if (achievement != null)
             {
-                int cnt = value - p.CurrentSteps;
-                if (p.CurrentSteps < p.TotalSteps && cnt > 0)
+                int cnt = value - achievement.CurrentSteps;
+                if (achievement.CurrentSteps < achievement.TotalSteps && cnt > 0)
                 {
                     GooglePlayManager.Instance.IncrementAchievementById(achievementId, cnt);
                 }
@@ -635,11 +635,11 @@ public class SocialManager : Singleton<SocialManager>
         //-----------------------------------------
         public void IncreaseAchievement(string achievementId, int value, int max)
         {	// Call after the achievement achieved
-            GK_AchievementTemplate t = GameCenterManager.GetAchievement(achievementId);
-            if (t != null)
+            GK_AchievementTemplate achievement = GameCenterManager.GetAchievement(achievementId);
+            if (achievement != null)
             {
                 float per = value*100.0f/max;
-                if (t.Progress < per)
+                if (achievement.Progress < per)
                 {
                     if (GameManager.DEBUG)
                         Debug.Log("Increase Achievement Send : " + achievementId + Convert.ToString(per));

@@ -2,7 +2,7 @@ using UnityEngine;
 public class ReleasePool : MonoBehaviour {
 	
 	public bool _autoDestroy = false;
-	float _deltaTime = 0.0f;
+	float _elapsedTime = 0.0f;
 	public int _eventTime = 0;
 	public int _visibilityTime = 0;
 	bool _readyToDestroy = false;
@@ -25,7 +25,7 @@ public class ReleasePool : MonoBehaviour {
 	}
 	void OnEnable(){
 		_readyToDestroy = false;
-		_deltaTime = 0.0f;
+		_elapsedTime = 0.0f;
 		_eventStart = false;
 
 		//시작 할때 애니메이션 초기화
@@ -128,10 +128,10 @@ public class ReleasePool : MonoBehaviour {
 		}
 		//event time이 0보다 크면 이 프로퍼티를 사용
 		if(_eventTime > 0){
-			_deltaTime += Time.deltaTime;
+			_elapsedTime += Time.deltaTime;
 			if(_eventStart == false){
-				if(_eventTime <= _deltaTime){
-					_deltaTime = 0.0f;
+				if(_eventTime <= _elapsedTime){
+					_elapsedTime = 0.0f;
 					_eventStart = true;
 				}
 				readyToDestroy = false;
@@ -141,14 +141,14 @@ public class ReleasePool : MonoBehaviour {
 				for(var i=0;i<meshRenders.Length;i++){
 					for(var j=0;j<meshRenders[i].materials.Length;j++){
 						Color color = meshRenders[i].materials[j].color;
-						color.a = 1.0f - (_deltaTime/_visibilityTime);
+						color.a = 1.0f - (_elapsedTime/_visibilityTime);
 						if(color.a < 0.0f){
 							color.a = 0.0f;
 						}
 						meshRenders[i].materials[j].color = color;
 					}
 				}
-				if(_visibilityTime >= _deltaTime){
+				if(_visibilityTime >= _elapsedTime){
 					readyToDestroy = false;
 				}
 			}

@@ -218,9 +218,9 @@ public class AccountManager : Singleton<AccountManager> {
         Singleton<FileManager>.Instance.WriteStringToFile(data, _fileName);
     }
 
-    private static string GetAttribute(XmlNode node, string name, string value) {
+    private static string GetAttribute(XmlNode node, string name, string defaultValue) {
         XmlNode attribute = node.Attributes.GetNamedItem(name);
-        return attribute != null ? attribute.Value : value;
+        return attribute != null ? attribute.Value : defaultValue;
     }
 
     //! セーブファイルを読む（空なら新しいゲーム）

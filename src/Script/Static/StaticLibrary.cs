@@ -4,8 +4,8 @@ namespace Library.Static
 {
 	public class StatciLibrary {
 		public static GameObject FindChildObject(GameObject parent, string name){
-			Transform[] transform = parent.GetComponentsInChildren<Transform>();
-			foreach(Transform t in transform){
+			Transform[] transforms = parent.GetComponentsInChildren<Transform>();
+			foreach(Transform t in transforms){
 				if(t.name == name){
 					return t.gameObject;
 				}

@@ -248,7 +248,6 @@ public class HeroItemUI : MonoBehaviour
             SetCurrentInfo(string.Empty, info);
         }
 
-        BigInteger playerLevel = Singleton<HeroManager>.Instance.GetLevel();
         _state = State.Null;
 
         if (IsNextLevelUnlock() == true)

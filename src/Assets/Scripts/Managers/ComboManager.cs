@@ -215,27 +215,27 @@ public class ComboManager : Singleton<ComboManager>
 	{
         NoticeManager.Instance.AddNotice(StringManager.Instance.GetString("notice_fever"), StringManager.Instance.GetString("notice_fever_info"));
         
-		var _additionDamage = new BigInteger(_increaseDPS);
-        var _additionDrop = new BigInteger(_increaseDPS);
-        var _additionGold = new BigInteger(_increaseGold);
+		var additionDamage = new BigInteger(_increaseDPS);
+        var additionDrop = new BigInteger(_increaseDPS);
+        var additionGold = new BigInteger(_increaseGold);
         
         BigInteger feverDPS = ObjectManager.Instance.GetBuffSum(Attribute.Type.FeverADUP);
         if (feverDPS > 0)
 		{
-            _additionDrop = _additionDrop + (_additionDrop * feverDPS / _labelComboCount);
+            additionDrop = additionDrop + (additionDrop * feverDPS / _labelComboCount);
 		}
 
         BigInteger feverGold = ObjectManager.Instance.GetBuffSum(Attribute.Type.FeverGold);
         if (feverGold > 0)
         {
-            _additionGold = _additionGold + (_additionGold * feverGold / _labelComboCount);
+            additionGold = additionGold + (additionGold * feverGold / _labelComboCount);
         }
 
         Player player = ObjectManager.Instance.GetPlayerScript();
 
-        player.AddBuff(name, name, null, Attribute.Type.ADUP, new BigInteger(), _additionDrop, _additionDamage, new BigInteger(0), true, false);
-        player.AddBuff(name, name, null, Attribute.Type.TabThief, new BigInteger(), _additionGold, _additionDamage, new BigInteger(0), true, false);
-        ObjectManager.Instance.AddSlotBuffs(name, name, null, Attribute.Type.ADUP, new BigInteger(), _additionDrop, _additionDamage);
+        player.AddBuff(name, name, null, Attribute.Type.ADUP, new BigInteger(), additionDrop, additionDamage, new BigInteger(0), true, false);
+        player.AddBuff(name, name, null, Attribute.Type.TabThief, new BigInteger(), additionGold, additionDamage, new BigInteger(0), true, false);
+        ObjectManager.Instance.AddSlotBuffs(name, name, null, Attribute.Type.ADUP, new BigInteger(), additionDrop, additionDamage);
 	}
 
 	public bool IsFever()

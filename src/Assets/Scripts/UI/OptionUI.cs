@@ -361,7 +361,6 @@ public class OptionUI : MonoBehaviour
 	private string SecToTime(long ms)
 	{
 		long leftsecond = ms / Define.THOUSAND;
-		long milliseconds = 0;
 		long minutes = 0;
 		long hours = 0;
 		long days = 0;
@@ -369,7 +368,6 @@ public class OptionUI : MonoBehaviour
 		
 		if (leftsecond > 0)
 		{
-			milliseconds = leftsecond / Define.THOUSAND;
 			leftsecond /= Define.SIXTY;  // 초 => 분
 			
 			if (leftsecond > 0)
@@ -581,8 +579,8 @@ public class OptionUI : MonoBehaviour
 	{
 		if (result._error == false)
 		{
-			int actValue    = 0;
-			int resultValue = 0;
+			int rewardId    = 0;
+			int rewardCount = 0;
 						
 			for (int i = 0; i < result._infoList.Count; i++)
 			{
@@ -596,34 +594,34 @@ public class OptionUI : MonoBehaviour
 						
 						if (node != null)
 						{
-							XmlNodeList flist = node.SelectNodes("reward");
+							XmlNodeList rewardList = node.SelectNodes("reward");
 
-							for (int index = 0; index < flist.Count; index++) 
+							for (int index = 0; index < rewardList.Count; index++) 
 							{
-								if (flist[index] != null)
+								if (rewardList[index] != null)
 								{
-									XmlNode fnode = flist[index].Attributes.GetNamedItem("id");
+									XmlNode idNode = rewardList[index].Attributes.GetNamedItem("id");
 									
-									if (fnode != null)
+									if (idNode != null)
 									{
-										actValue = System.Convert.ToInt32(fnode.Value);
+										rewardId = System.Convert.ToInt32(idNode.Value);
 									}
 									
-									XmlNode snode = flist[index].Attributes.GetNamedItem("cnt");
+									XmlNode countNode = rewardList[index].Attributes.GetNamedItem("cnt");
 									
-									if (snode != null)
+									if (countNode != null)
 									{
-										resultValue = System.Convert.ToInt32(snode.Value);
+										rewardCount = System.Convert.ToInt32(countNode.Value);
 									}
 									
-									if (actValue.Equals(1))
+									if (rewardId.Equals(1))
 									{
-										Singleton<AccountManager>.Instance.AddIap(resultValue);
+										Singleton<AccountManager>.Instance.AddIap(rewardCount);
 										Singleton<AccountManager>.Instance.Save();
 									}
-									else if (actValue.Equals(2))
+									else if (rewardId.Equals(2))
 									{
-										Singleton<AccountManager>.Instance.AddGold(resultValue);
+										Singleton<AccountManager>.Instance.AddGold(rewardCount);
 										Singleton<AccountManager>.Instance.Save();
 									}
 								}

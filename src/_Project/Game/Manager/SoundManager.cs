@@ -138,28 +138,28 @@ public class SoundManager : Singleton<SoundManager>
     {
         public Transform _root;
 
-        private Dictionary<AudioClip, ObjectPool<AudioSource>> _prefabLookup = new Dictionary<AudioClip, ObjectPool<AudioSource>>();
+        private Dictionary<AudioClip, ObjectPool<AudioSource>> _clipLookup = new Dictionary<AudioClip, ObjectPool<AudioSource>>();
         private Dictionary<AudioSource, ObjectPool<AudioSource>> _instanceLookup = new Dictionary<AudioSource, ObjectPool<AudioSource>>();
 
         public void warmPool(AudioClip clip, int size)
         {
             var pool = new ObjectPool<AudioSource>(() => InstantiatePrefab(clip), size);
-            _prefabLookup[clip] = pool;
+            _clipLookup[clip] = pool;
         }
 
-        public AudioSource spawnObject(AudioClip prefab, float minDistance, float maxDistance, float volume)
+        public AudioSource spawnObject(AudioClip clip, float minDistance, float maxDistance, float volume)
         {
-            return spawnObject(prefab, Vector3.zero, Quaternion.identity, minDistance, maxDistance, volume);
+            return spawnObject(clip, Vector3.zero, Quaternion.identity, minDistance, maxDistance, volume);
         }
 
-        AudioSource spawnObject(AudioClip prefab, Vector3 position, Quaternion rotation, float minDistance, float maxDistance, float volume)
+        AudioSource spawnObject(AudioClip clip, Vector3 position, Quaternion rotation, float minDistance, float maxDistance, float volume)
         {
-            if (!_prefabLookup.ContainsKey(prefab))
+            if (!_clipLookup.ContainsKey(clip))
             {
-                warmPool(prefab, 1);
+                warmPool(clip, 1);
             }
 
-            var pool = _prefabLookup[prefab];
+            var pool = _clipLookup[clip];
 
             var clone = pool.GetItem();
             clone.gameObject.SetActive(true);
@@ -213,7 +213,7 @@ public class SoundManager : Singleton<SoundManager>
         public void PrintCount()
         {
             int count = 0;
-            foreach (var data in _prefabLookup)
+            foreach (var data in _clipLookup)
             {
                 count += data.Value.Count;
             }
