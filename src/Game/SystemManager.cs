@@ -230,16 +230,16 @@ public class SystemManager : Singleton<SystemManager>
 
         if (StartDiff > 0)
         {
-            long Sec = StartDiff / 1000;
+            long Sec = StartDiff / Define.THOUSAND;
             if (Sec > 0)
             {
-                long Min = Sec / 60;
+                long Min = Sec / Define.SIXTY;
                 if (Min > 0)
                 {
-                    long Hour = Min / 60;
+                    long Hour = Min / Define.SIXTY;
                     if (Hour > 0)
                     {
-                        day = Hour / 24;
+                        day = Hour / Define.TWENTY_FOUR;
                     }
                 }
             }

@@ -127,7 +127,7 @@ public class AccountManager : Singleton<AccountManager> {
 
     //! 前回のセーブから今までの秒数
     public long GetSaveTimeGap() {
-        return (Now() - _saveTime) / 1000;
+        return (Now() - _saveTime) / Define.THOUSAND;
     }
 
     //! 留守中に仲間が倒した敵のゴールドを計算する

@@ -86,7 +86,7 @@ public class AfforestManager : Singleton<AfforestManager> {
 
     //! @return 報酬までの残り秒数（0以下で受け取れる）
     public long GetAfforestTimeSec() {
-        return _waitTimeSec - (Now() - _startTime) / 1000;
+        return _waitTimeSec - (Now() - _startTime) / Define.THOUSAND;
     }
 
     public int RemainTimeAD() {
@@ -102,7 +102,7 @@ public class AfforestManager : Singleton<AfforestManager> {
     public void OnTimeAdReward() {
         long remain = GetAfforestTimeSec();
         if(remain > 0) {
-            _startTime -= remain / 2 * 1000;
+            _startTime -= remain / 2 * Define.THOUSAND;
         }
         _timeAdCount++;
     }

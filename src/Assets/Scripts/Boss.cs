@@ -207,7 +207,7 @@ public class Boss : BaseObject
                 var timeBuff = ObjectManager.Instance.GetBuffSum(GameData.Attribute.Type.BOSS_TIME);
                 if (timeBuff > 0)
                 {
-                    _bossTime += (int)timeBuff * 1000;
+                    _bossTime += (int)timeBuff * Define.THOUSAND;
                 }
             }
 
@@ -225,7 +225,7 @@ public class Boss : BaseObject
         var currentTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
         currentTime -= _startTime;
         var remainTimeValue = _bossTime - currentTime;
-        var second = remainTimeValue / 1000;
+        var second = remainTimeValue / Define.THOUSAND;
         var tenths = remainTimeValue / 100 - (second * 10);
 
         var tenthsString = Convert.ToString(tenths);

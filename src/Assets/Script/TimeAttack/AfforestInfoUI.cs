@@ -154,11 +154,11 @@ public class AfforestInfoUI : MonoBehaviour
                 _rewardButton.gameObject.SetActive(false);
                 _rewardAdButton.gameObject.SetActive(false);
 
-                long second = remain % 60;
-                remain = remain / 60;
+                long second = remain % Define.SIXTY;
+                remain = remain / Define.SIXTY;
 
-                long minute = remain % 60;
-                remain = remain / 60;
+                long minute = remain % Define.SIXTY;
+                remain = remain / Define.SIXTY;
 
                 long hour = remain;
 

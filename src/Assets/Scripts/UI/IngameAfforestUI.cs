@@ -100,11 +100,11 @@ public class IngameAfforestUI : MonoBehaviour
             long time = Singleton<AfforestManager>.Instance.GetAfforestTimeSec();
             if( 0 < time )
             {
-                long s = time % 60;
-                time /= 60;
+                long s = time % Define.SIXTY;
+                time /= Define.SIXTY;
 
-                long m = time % 60;
-                time /= 60;
+                long m = time % Define.SIXTY;
+                time /= Define.SIXTY;
 
                 long h = time;
 

@@ -24,7 +24,7 @@ public class BossAdUI : MonoBehaviour
 
         if (_adValueText != null)
         {
-            int time = StageManager.Instance.GetAdIncreaseBossTime() / 1000;
+            int time = StageManager.Instance.GetAdIncreaseBossTime() / Define.THOUSAND;
             _stringBuilder.Remove(0, _stringBuilder.Length);
             _stringBuilder.Append("+");
             _stringBuilder.Append(time);
