@@ -37,7 +37,7 @@ public static class Scenes
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 		foreach (string spot in new[] { "PlayerHeroTransform", "WeaponTransform", "EnemyHeroTransform", "AutoTransform", "CoinCreateTransform", "FairyStartTransform", "FairyMiddleTransform", "FairyEndTransform" })
 			new GameObject(spot);
-		for (int i = 1; i <= 6; i++) new GameObject("Slot_" + i).transform.position = new Vector3(-1f - i * 0.5f, 0, i % 2);
+		for (int i = 1; i <= Define.UNIT_SLOT_MAX; i++) new GameObject("Slot_" + i).transform.position = new Vector3(-1f - i * 0.5f, 0, i % 2);
 		GameObject.Find("PlayerHeroTransform").transform.position = new Vector3(-1, 0, 0);
 		GameObject.Find("EnemyHeroTransform").transform.position = new Vector3(2, 0, 0);
 
@@ -170,7 +170,7 @@ public static class Scenes
 		Opens(UI<Button>("PartsButton", menu), parts.gameObject, UI<Button>("PartsCloseButton", parts.transform));
 		Opens(UI<Button>("OptionButton", menu), option.gameObject, UI<Button>("OptionCloseButton", option.transform));
 		Opens(UI<Button>("AfforestInfoButton", canvas.Find("IngameAfforestUI")), afforestInfo.gameObject, UI<Button>("AfforestInfoCloseButton", afforestInfo.transform));
-		Opens((Button)Field(ingame, "_rematchButton").GetValue(ingame), bossAd.gameObject, UI<Button>("BossAdCloseButton", bossAd.transform));
+		Opens(ingame._rematchButton, bossAd.gameObject, UI<Button>("BossAdCloseButton", bossAd.transform));
 		Opens(null, sell.gameObject, UI<Button>("ArtifactSellCloseButton", sell.transform));
 		Opens(null, book.gameObject, UI<Button>("ArtifactBookCloseButton", book.transform));
 		Opens(null, fairyUI.gameObject, UI<Button>("FairyCloseButton", fairyUI.transform));

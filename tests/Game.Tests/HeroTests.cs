@@ -107,7 +107,7 @@ public class HeroTests : PlayTest
 	[Fact]
 	public void RebornResetsHeroAndMinionsForPoints_KeptAfterARestart()
 	{
-		for (int slot = 1; slot <= 6; slot++)
+		for (int slot = 1; slot <= Define.UNIT_SLOT_MAX; slot++)
 			for (int i = 0; i < 10; i++) Singleton<MinionManager>.Instance.EasyLevelUp(slot);
 		for (int i = 0; i < 9; i++) { Hero.EasyLevelUp(); Hero.LevelUp(); }
 		Host.Click("FoldButton");

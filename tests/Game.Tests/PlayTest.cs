@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public abstract class PlayTest : IDisposable
 {
-	protected Host Host = new Host();
+	protected Host Host;
 	protected readonly string Data = Path.Combine(Path.GetTempPath(), "taprpg-test-" + Guid.NewGuid().ToString("N"));
 
 	protected PlayTest() { Start(); }

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 18-21: cloud save/load, coupon, save/load with offline gold, the exit dialog.</summary>
+/// <summary>Cloud save/load, coupon, save/load with offline gold, the exit dialog.</summary>
 public class SaveCloudCouponTests : PlayTest
 {
 	readonly List<string> _log = new List<string>();
@@ -19,9 +19,9 @@ public class SaveCloudCouponTests : PlayTest
 
 	public override void Dispose() { Debug.Output = Console.WriteLine; base.Dispose(); }
 
-	static string S(string key) { return Singleton<StringManager>.Instance.GetString(key); }
+	static string Localized(string key) { return Singleton<StringManager>.Instance.GetString(key); }
 
-	bool Logged(string key) { return _log.Exists(l => l.Contains(S(key))); }
+	bool Logged(string key) { return _log.Exists(l => l.Contains(Localized(key))); }
 
 	void UntilPlay()
 	{
@@ -72,7 +72,7 @@ public class SaveCloudCouponTests : PlayTest
 			};
 			Assert.True(coupon("WELCOME", () => Account.GetCurrentIap() == 100));
 			Assert.True(coupon("GOLDRUSH", () => Account.GetCurrentGold() == 5000));
-			Assert.Equal(2, _log.FindAll(l => l.Contains(S("coupon_complete_message"))).Count);
+			Assert.Equal(2, _log.FindAll(l => l.Contains(Localized("coupon_complete_message"))).Count);
 			Assert.True(coupon("WELCOME", () => Logged("coupon_error_message")));   // used once already
 			_log.Clear();
 			Assert.True(coupon("NOPE", () => Logged("coupon_error_message")));
@@ -123,7 +123,7 @@ public class SaveCloudCouponTests : PlayTest
 	{
 		Account.AddGold(77);
 		Host.Key(KeyCode.Escape);
-		Assert.Equal(S("exit_title"), TextOf("Exit Title"));
+		Assert.Equal(Localized("exit_title"), TextOf("Exit Title"));
 		Assert.True(Host.Click("Exit Cancel Button"));
 		Assert.Null(Find<Text>("Exit Title"));
 		Assert.False(File.Exists(Path.Combine(Data, "temp.xml")));
@@ -135,7 +135,7 @@ public class SaveCloudCouponTests : PlayTest
 	}
 }
 
-/// <summary>Job 22: the fold bar, its tabs and the parts tabs.</summary>
+/// <summary>The fold bar, its tabs and the parts tabs.</summary>
 public class PanelTests : PlayTest
 {
 	static bool Shown(string name) { return Find<RectTransform>(name) != null; }

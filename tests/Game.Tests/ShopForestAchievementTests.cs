@@ -18,9 +18,9 @@ public class ShopForestAchievementTests : PlayTest
 
 		Account.AddIap(12);
 		Host.Frames(1);
-		var boss = Singleton<StageManager>.Instance.GetCurrentBossGold();
+		var bossGold = Singleton<StageManager>.Instance.GetCurrentBossGold();
 		Assert.True(Host.Click("ShopIapButton"));
-		Assert.Equal(boss * 1000, Account.GetCurrentGold());
+		Assert.Equal(bossGold * 1000, Account.GetCurrentGold());
 		Assert.True(Host.Click("ShopIapButton#2"));         // instant kill
 		Host.Frames(30);
 		Assert.Equal(1, (int)Singleton<SystemManager>.Instance.GetEnemy());
@@ -75,9 +75,9 @@ public class ShopForestAchievementTests : PlayTest
 		Assert.False(Host.Click("AfforestInfoRewardButton"));   // the wait starts again
 
 		// the next hour passes with the popup open: after that reward the time ads are offered again
-		XmlElement now = Forest.Save(new XmlDocument());
-		StartedAnHourEarlier(now);
-		Forest.Load(now);
+		XmlElement saved = Forest.Save(new XmlDocument());
+		StartedAnHourEarlier(saved);
+		Forest.Load(saved);
 		Host.Frames(1);
 		Assert.True(Host.Click("AfforestInfoRewardButton"));
 		Host.Frames(1);

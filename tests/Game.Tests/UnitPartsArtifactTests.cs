@@ -28,7 +28,7 @@ public class UnitPartsArtifactTests : PlayTest
 
 		Assert.True(Host.Click("UnitUpgradeButton"));
 		Assert.Equal("DPS 3", TextOf("UnitInfoLabel"));
-		// its first level-up recomputes its power (Minion.LevelUp returned before ResetUnitValue)
+		// its first level-up recomputes its power
 		Assert.Equal(Units.GetDPS(1), Singleton<ObjectManager>.Instance.GetMinionScript(1).GetCurrentPower());
 
 		Assert.True(Host.Click("UnitUpgradeButton"));                  // two upgrades bring the +10 button
