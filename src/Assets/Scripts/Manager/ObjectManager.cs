@@ -1353,10 +1353,10 @@ public class ObjectManager : Singleton<ObjectManager>
 			return;
 		}
 		ObjectBuff objectBuff = null;
-		for (int num = _slotBuffs.Count - 1; num >= 0; num--)
+		for (int i = _slotBuffs.Count - 1; i >= 0; i--)
 		{
-			objectBuff = _slotBuffs[num];
-			if (objectBuff != null && !(objectBuff._maxTime <= 0))
+			objectBuff = _slotBuffs[i];
+			if (objectBuff != null && objectBuff._maxTime > 0)
 			{
 				if (objectBuff._saveTimer >= objectBuff._maxTime)
 				{
@@ -1376,9 +1376,9 @@ public class ObjectManager : Singleton<ObjectManager>
 	public void RemoveSlotBuffs(string name)
 	{
 		ObjectBuff objectBuff = null;
-		for (int num = _slotBuffs.Count - 1; num >= 0; num--)
+		for (int i = _slotBuffs.Count - 1; i >= 0; i--)
 		{
-			objectBuff = _slotBuffs[num];
+			objectBuff = _slotBuffs[i];
 			if (objectBuff != null && objectBuff._name.Equals(name))
 			{
 				_slotBuffs.Remove(objectBuff);

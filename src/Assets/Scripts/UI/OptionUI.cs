@@ -338,7 +338,7 @@ public class OptionUI : MonoBehaviour
 	{
 		if (_timeText != null)
 		{
-			_timeText.text = SecToTime(Singleton<SystemManager>.Instance.GetTime());
+			_timeText.text = MillisecondsToTime(Singleton<SystemManager>.Instance.GetTime());
 		}
 	}
 	
@@ -349,7 +349,7 @@ public class OptionUI : MonoBehaviour
 	{
 		if (_rebornTimeText != null)
 		{
-			_rebornTimeText.text = SecToTime(Singleton<SystemManager>.Instance.GetRebornTime());
+			_rebornTimeText.text = MillisecondsToTime(Singleton<SystemManager>.Instance.GetRebornTime());
 		}
 	}
 
@@ -358,7 +358,7 @@ public class OptionUI : MonoBehaviour
 	/// </summary>
 	/// <returns>시간 문자열.</returns>
 	/// <param name="ms">milliseconds.</param>
-	private string SecToTime(long ms)
+	private string MillisecondsToTime(long ms)
 	{
 		long leftsecond = ms / Define.THOUSAND;
 		long minutes = 0;
